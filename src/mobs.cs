@@ -243,7 +243,7 @@ public class GBoss : GClient
 
 	void Update ()
 	{
-		if (GameRuns.m_state > GameRuns.State.RUNNING || Time.deltaTime == 0.0f || m_shadow == null) return;
+		if (GameRuns.m_state > GameRuns.GameState.Run || Time.deltaTime == 0.0f || m_shadow == null) return;
 
 		if (m_hitpoint > 0)
 		{
@@ -272,7 +272,7 @@ public class GBoss : GClient
         Vector3 v3 = transform.position;
         Vector3 scl = transform.localScale;
 
-        if (m_state < State.Skill00)
+        if (m_state < State.Skill0)
 			m_timer_att += Time.deltaTime;
 
 		switch(m_changestate)
@@ -357,7 +357,7 @@ public class GBoss : GClient
 
 		if (m_life == -1)
 		{
-			m_state = m_changestate = State.Caculation;
+			m_state = m_changestate = State.None;
             m_anim.Stop();
             gameObject.SetActive(false);
             m_shadow.gameObject.SetActive(false);
@@ -396,7 +396,7 @@ public class GBoss : GClient
 		{
 			m_runs.play_wave(2);
 			set_skilltimer();
-			set_anim(State.Skill00 + m_runskill, string.Format("skill{0:00}", m_runskill));
+			set_anim(State.Skill0 + m_runskill, string.Format("skill{0:00}", m_runskill));
 
 			m_skillbegin = m_skills[m_runskill].idx;
 			if (m_skillpattern.Count <= 0) set_patterns();

@@ -653,7 +653,7 @@ public class GameRuns : GameBasic
 		foreach (GameObject o in objs)
 		{
 			GClient g = o.GetComponent<GClient>();
-			if (g.m_state < GClient.State.Dash)
+			if (g.m_state < GClient.State.Died)
 			{
 				g.set_anim(GClient.State.Idle, "idle");
 			}
@@ -774,12 +774,12 @@ public class GameRuns : GameBasic
 		if (idx == (int)ActionSkill.WhiteFlash)
 		{
 			m_timer_whiteflash = 1.5f;
-			m_flashtype = (int)WhiteFlash.FlashType.BEFORE;
+			m_flashtype = (int)WhiteFlash.FlashType.IceAge;
 		}
 		else if (idx == (int)ActionSkill.BlueFlash)
 		{
 			m_timer_whiteflash = 1.1f;
-			m_flashtype = (int)WhiteFlash.FlashType.OUTBURST;
+			m_flashtype = (int)WhiteFlash.FlashType.BlueSky;
 		}
 		else if (idx == (int)ActionSkill.MoveJump)
 		{
@@ -1257,7 +1257,7 @@ public class GameRuns : GameBasic
 		return obj;
 	}
 
-	public static OnceAnimation create_body_effect(GameObject body, string path, float x, float y, float z)
+	public static OnceAnimation create_body_effect(GameObject body, string path, float x = 0f, float y = 0f, float z = -0.1f)
 	{
 		GameObject obj = find_charobj(path);
 		OnceAnimation g = obj.GetComponent<OnceAnimation>();
@@ -1466,7 +1466,7 @@ public class GameRuns : GameBasic
 		{
 			m_timer_dragfocus = 1f;
 			GPlayer st = GPlayer.m_selecthero.GetComponent<GPlayer>();
-			if (st.m_changestate < GClient.State.Dash)
+			if (st.m_changestate < GClient.State.Died)
 			{
 				play_wave((int)Sound.TouchEnd);
 				GameObject obj = check_touch_actor(st.m_atype == 1 ? "Army" : "Mob");
@@ -1631,7 +1631,7 @@ public class GameRuns : GameBasic
 		return true;
 	}
 
-	public RegenData get_regendata()
+	public override RegenData get_regendata()
 	{
 		return m_regen;
 	}
@@ -1639,7 +1639,7 @@ public class GameRuns : GameBasic
 	private void onClickActiveSkill(string type)
 	{
 		GPlayer plr = GPlayer.m_selecthero.GetComponent<GPlayer>();
-		if (0 < m_timer_skillrunning || GClient.State.Dash <= plr.m_changestate || 0 >= plr.m_chp || plr.m_badstatus)
+		if (0 < m_timer_skillrunning || GClient.State.Died <= plr.m_changestate || 0 >= plr.m_chp || plr.m_badstatus)
 			return;
 
 		m_skillbeginner = plr;
@@ -1716,7 +1716,7 @@ public class GameRuns : GameBasic
 		foreach (GameObject o in GClient.m_armies)
 		{
 			GClient g = o.GetComponent<GClient>();
-			if (g.m_state < GClient.State.Dash)
+			if (g.m_state < GClient.State.Died)
 			{
 				g.set_anim(GClient.State.Idle, "idle");
 			}
@@ -1724,7 +1724,7 @@ public class GameRuns : GameBasic
 		foreach (GameObject o in GClient.m_mobs)
 		{
 			GClient g = o.GetComponent<GClient>();
-			if (g.m_state < GClient.State.Dash)
+			if (g.m_state < GClient.State.Died)
 			{
 				g.set_anim(GClient.State.Idle, "idle");
 			}

@@ -309,7 +309,7 @@ public class GameTutorial : GameBasic
 	{
 		set_landscape_color(0.5f, 0.5f, 0.5f);
         
-        plr.set_anim((GClient.State)((int)GClient.State.Skill00 + indexskill), "skill" + indexskill);
+        plr.set_anim((GClient.State)((int)GClient.State.Skill0 + indexskill), "skill" + indexskill);
         GameRuns.m_timer_skillrunning = plr.m_activeskill[indexskill].runtime;
         
         int idx = plr.m_activeskill[indexskill].idx;
@@ -1037,7 +1037,7 @@ public class GameTutorial : GameBasic
 		{
 			m_timer_dragfocus = 1.0f;
 			GPlayer plr = GPlayer.m_selecthero.GetComponent<GPlayer>();
-            if (plr.m_changestate < GClient.State.Ready)
+            if (plr.m_changestate < GClient.State.Died)
             {
                 play_wave(2);
 
@@ -1084,7 +1084,7 @@ public class GameTutorial : GameBasic
     void onClickActiveSkill(string type)
     {
         GPlayer selecthero = GPlayer.m_selecthero.GetComponent<GPlayer>();
-        if (GameRuns.m_timer_skillrunning > 0.0f || selecthero.m_changestate >= GClient.State.Ready)
+        if (GameRuns.m_timer_skillrunning > 0.0f || selecthero.m_changestate >= GClient.State.Died)
             return;
 
         m_startskillidx = 0;

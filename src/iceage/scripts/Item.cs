@@ -62,6 +62,7 @@ public class WhiteFlash : MonoBehaviour {
 
 public class ItemSlot
 {
+	public enum Type { Size = 16 }
 	public int idx;
 	public int Lv;
 	public int[] optype = new int[3];

@@ -96,7 +96,7 @@ public class GThrow : MonoBehaviour {
 							GPlayer pl=(GPlayer)clnt;
 							if(pl.find_passiveskill(apxDefine.Passive.AmbidexterityWeapon))
 								break;
-						} else if(name.Contains("darkfire") && clnt.m_side== GClient.Side.Ally) {
+						} else if(name.Contains("darkfire") && clnt.m_side== GClient.Side.Army) {
 							GPlayer player=(GPlayer)clnt;
 							if(player.find_passiveskill(apxDefine.Passive.OrcishTrait))
                                 m_atk/=2;
@@ -120,7 +120,7 @@ public class GThrow : MonoBehaviour {
 						} else if(name.Contains("fire")) {
 							eft="prefabs/attackeft03";
 						} else if(name.Contains("ice")) {
-							if((clnt.m_state>=GClient.State.HSTAND)
+							if((clnt.m_state>=GClient.State.Died)
 							   || (clnt.m_side==GClient.Side.Enemy && clnt.m_kind>=20)
 							   || (clnt.m_side==GClient.Side.Enemy && clnt.m_kind== 17 && clnt.m_aimode==0)
 							) break;

@@ -16,6 +16,7 @@ public abstract class GameBasic : MonoBehaviour {
 	public virtual void set_die_hero(GameObject ob){}			//죽은 놈을 start()에서 Instantiate 하기위해서 경험치를 주기전엔 전달 메쏘드를 호출할것.
 	public virtual void set_camera_shake(int type){}
 	public virtual void return_landscapecolor(){}
+	public virtual RegenData get_regendata(){return null;}
 	public abstract void GUIGameEndMode_Destory ();
 	public abstract void did_fade_end ();
 

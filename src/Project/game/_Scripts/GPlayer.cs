@@ -941,7 +941,7 @@ public class GPlayer : global::GClient {
 		tg.set_healpoint (point);
 		
 		int gg = (int)m_aggle;
-		if(m_state >= State.CastSkill0)
+		if(m_state >= State.Skill0)
 			gg = (int)(m_aggle * 1.5f);
 		if(GClient.m_mobs.Length > 0){
 			int cut = (GClient.m_mobs.Length >= 4)?2:1;

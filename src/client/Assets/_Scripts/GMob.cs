@@ -300,7 +300,7 @@ public class GMob : GClient
 	// Update is called once per frame
 	void Update()
 	{
-		if(GameRuns.m_state > GameRuns.RunState.Playing || Time.deltaTime == 0F || m_shadow == null)
+		if(GameRuns.m_state > GameRuns.GameState.Run || Time.deltaTime == 0F || m_shadow == null)
 		{
 			return;
 		}
@@ -532,7 +532,7 @@ public class GMob : GClient
 		
 		if(m_life == -1)
 		{
-			m_state = m_changestate = State.Null;
+			m_state = m_changestate = State.None;
 			m_anim.Stop();
 			gameObject.SetActive(false);
 			m_shadow.gameObject.SetActive(false);

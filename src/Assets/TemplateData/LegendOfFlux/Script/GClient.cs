@@ -10,6 +10,7 @@ public abstract class GClient: GObject
 		Army = 0,
         Enemy,
     }
+    public class AType { public const int Shield = 8; }
     public enum State : int
     {
 		None = 0,
@@ -359,7 +360,7 @@ public abstract class GClient: GObject
         }
         return null;
     }
-    public GTimeEvent create_skillevent(GTimeEvent.EType type, float maxtime, Color clr, float power,int source)
+    public GTimeEvent create_skillevent(GTimeEvent.EType type, float maxtime, Color clr, float power,int source = 0)
     {
         foreach (GTimeEvent eve in m_skillevents)
         {
