@@ -73,7 +73,10 @@ public static class Player
 			if (s != null && !string.IsNullOrEmpty(s.Text)) Out.WriteLine("label " + g.name + ": " + s.Text.Replace("\n", " "));
 		}
 		foreach (GameObject g in live)
-			if (g.tag != "Army" && g.tag != "Mob" && g.collider != null && g.collider.enabled) Out.WriteLine("button " + g.name);
+			if (g.tag != "Army" && g.tag != "Mob" && g.collider != null && g.collider.enabled) {
+				UISprite sp = g.GetComponent<UISprite>();
+				Out.WriteLine("button " + g.name + (sp != null && !string.IsNullOrEmpty(sp.spriteName) ? " (" + sp.spriteName + ")" : ""));
+			}
 		GameObject camObj = GameObject.FindWithTag("MainCamera");
 		Camera cam = camObj != null ? camObj.GetComponent<Camera>() : null;
 		foreach (GameObject g in live) {

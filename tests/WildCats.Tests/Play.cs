@@ -13,11 +13,24 @@ public class Play : IDisposable
 
 	public Play(bool online = false)
 	{
+		Start(online);
+	}
+
+	void Start(bool online)
+	{
 		Directory.CreateDirectory(Dir);
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Dir);
 		Environment.SetEnvironmentVariable("UNITY_INTERNET", online ? "1" : null);
 		Player.Out = Out;
 		Player.Boot();
+	}
+
+	// A new run of the player on the same phone: the save folder stays.
+	public Play Restart(bool online = false)
+	{
+		Engine.Reset();
+		Start(online);
+		return this;
 	}
 
 	public Play Do(params string[] commands)
