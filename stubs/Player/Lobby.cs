@@ -71,7 +71,6 @@ public static partial class Scenes
 		p.m_strReward = Kit.Obj<UISysFontLabel>("labReward", p.transform);
 		Kit.Button("butMissonYES", p.transform, -100, -150);
 		Kit.Button("butMissonNO", p.transform, 100, -150);
-		Kit.Button("butBackToWorld", p.transform, 350, 200);
 		return p.gameObject;
 	}
 }
