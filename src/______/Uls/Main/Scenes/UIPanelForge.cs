@@ -322,7 +322,7 @@ public class UIPanelForge : MonoBehaviour {
 		}
 		m_lobby.m_equipLv.gameObject.SetActive(item.Lv > 1 && arr.kind < 12);
 		m_lobby.m_equipLv.text = "+ " + (item.Lv-1);
-		bool enable = ((item.Lv < 3) && (arr.kind < 12));
+		bool enable = ((item.Lv < 3) && (arr.kind != 12));
 		define.Instance.set_NGUIImageButton_Enable(m_smith_upgrade, enable);
 		m_smith_gold[2].text = "" + ((enable) ? arr.get_upgradeprice(item) : 0);
 
