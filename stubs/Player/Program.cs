@@ -75,7 +75,7 @@ public static class Player
 		foreach (GameObject g in live)
 			if (g.tag != "Army" && g.tag != "Mob" && g.collider != null && g.collider.enabled) {
 				UISprite sp = g.GetComponent<UISprite>();
-				Out.WriteLine("button " + g.name + (sp != null && !string.IsNullOrEmpty(sp.spriteName) ? " (" + sp.spriteName + ")" : ""));
+				Out.WriteLine("button " + g.name + (sp != null && sp.alpha > 0 && !string.IsNullOrEmpty(sp.spriteName) ? " (" + sp.spriteName + ")" : ""));
 			}
 		GameObject camObj = GameObject.FindWithTag("MainCamera");
 		Camera cam = camObj != null ? camObj.GetComponent<Camera>() : null;
