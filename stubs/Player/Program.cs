@@ -75,7 +75,10 @@ public static class Player
 		foreach (GameObject g in live)
 			if (g.tag != "Army" && g.tag != "Mob" && g.collider != null && g.collider.enabled) {
 				UISprite sp = g.GetComponent<UISprite>();
-				Out.WriteLine("button " + g.name + (sp != null && sp.alpha > 0 && !string.IsNullOrEmpty(sp.spriteName) ? " (" + sp.spriteName + ")" : ""));
+				Transform t = g.transform;
+				while (t != null && t.GetComponent<Camera>() == null) t = t.parent;
+				Vector3 at = t != null ? t.GetComponent<Camera>().WorldToScreenPoint(g.transform.position) : g.transform.position;
+				Out.WriteLine(string.Format("button {0}{3} at {1:F0},{2:F0}", g.name, at.x, at.y, sp != null && sp.alpha > 0 && !string.IsNullOrEmpty(sp.spriteName) ? " (" + sp.spriteName + ")" : ""));
 			}
 		GameObject camObj = GameObject.FindWithTag("MainCamera");
 		Camera cam = camObj != null ? camObj.GetComponent<Camera>() : null;
