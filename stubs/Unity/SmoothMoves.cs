@@ -96,8 +96,9 @@ namespace SmoothMoves {
 			m_playCount++;
 		}
 
+		// A blend is layered over the running clip, which goes on (and keeps its triggers); with none running it plays.
 		public void Blend(string animationName) {
-			if (m_current == null || m_current.name != animationName)
+			if (m_current == null)
 				Play(animationName);
 		}
 
