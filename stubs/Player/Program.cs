@@ -69,11 +69,11 @@ public static class Player
 		foreach (GameObject g in live) {
 			UILabel l = g.GetComponent<UILabel>();
 			UISysFontLabel s = g.GetComponent<UISysFontLabel>();
-			if (l != null && !string.IsNullOrEmpty(l.text)) Out.WriteLine("label " + g.name + ": " + l.text.Replace("\n", " "));
-			if (s != null && !string.IsNullOrEmpty(s.Text)) Out.WriteLine("label " + g.name + ": " + s.Text.Replace("\n", " "));
+			if (l != null && l.alpha > 0 && !string.IsNullOrEmpty(l.text)) Out.WriteLine("label " + g.name + ": " + l.text.Replace("\n", " "));
+			if (s != null && s.alpha > 0 && !string.IsNullOrEmpty(s.Text)) Out.WriteLine("label " + g.name + ": " + s.Text.Replace("\n", " "));
 		}
 		foreach (GameObject g in live)
-			if (g.tag != "Army" && g.tag != "Mob" && g.collider != null && g.collider.enabled) {
+			if (g.GetComponent<UIWidget>() != null && g.collider != null && g.collider.enabled) {
 				UISprite sp = g.GetComponent<UISprite>();
 				Transform t = g.transform;
 				while (t != null && t.GetComponent<Camera>() == null) t = t.parent;

@@ -95,6 +95,20 @@ public class StartTests
 	}
 
 	[Fact]
+	public void Go_to_battle_plays_the_prologue_first_then_the_lobby()
+	{
+		using (Play p = Title(new Play())) {
+			p.Do("wait 2", "click butGoBattle", "wait 2");
+			Assert.Equal("GameTutorial", Engine.LoadedLevel);
+			define._prologue = 1;
+			define.Instance.save_information();
+			Title(p.Restart()).Do("wait 2", "click butGoBattle", "wait 2");
+			Assert.Equal("GameLobby", Engine.LoadedLevel);
+			Assert.Empty(Engine.Errors);
+		}
+	}
+
+	[Fact]
 	public void Links_offline_fail_and_more_games_is_hidden()
 	{
 		using (Play p = Title(new Play())) {

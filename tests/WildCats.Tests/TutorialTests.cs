@@ -9,6 +9,8 @@ public class TutorialTests
 	{
 		Play p = new Play();
 		Player.Start();
+		Random.seed = 0;		// define.initialize seeds from the clock
+		GameRuns.m_state = GameRuns.GameState.GameClear;	// as a won battle leaves it before a reset
 		p.Do("wait 7", "click butGoBattle", "wait 4");
 		return p;
 	}

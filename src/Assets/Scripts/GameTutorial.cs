@@ -64,6 +64,7 @@ public class GameTutorial : GameBasic
 	{
         GPlayer.m_selecthero = null;
         GameRuns.m_timer_skillrunning = 0.0f;
+        GameRuns.m_state = GameRuns.GameState.Ready;
         m_appearcount = UnityEngine.Random.Range(0, 6);
         
         GClient.m_armies = null;
