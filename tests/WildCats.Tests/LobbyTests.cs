@@ -119,8 +119,9 @@ public class LobbyTests
 			Assert.Equal(4, GameRuns.m_waveno);
 			Assert.Equal(0, GameLobby._Eventtype);
 			Assert.Empty(Engine.Errors);
-			p.Do("wait 2");	// GameRuns is the battle's scene: loaded, or reported missing until it is joined
-			Assert.True(p.Out.ToString().Contains("scene GameRuns") || Engine.Errors.Contains("Level 'GameRuns' couldn't be loaded"));
+			p.Do("wait 2");
+			Assert.Equal("GameRuns", Engine.LoadedLevel);
+			Assert.Empty(Engine.Errors);
 		}
 	}
 
