@@ -52,8 +52,9 @@ public static partial class Scenes
 	{
 		GameLogo s = Kit.Root<GameLogo>("GameLogo");
 		s.m_cameras = new Camera[] { UICamera(s.transform) };
-		s.m_objAdmob = Kit.Obj<AdMobManager>("AdMob", s.transform).gameObject;
+		s.m_objAdmob = Kit.Obj<AdMobManager>("AdMob", null).gameObject;
 		s.m_objAdmob.SetActive(false);
+		Kit.Obj<UnityAdsManager>("UnityAds", null);
 		Kit.Fill(s, s.transform, Len("m_snd", 1));
 	}
 

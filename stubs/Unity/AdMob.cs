@@ -1,4 +1,5 @@
-// Stand-in for the AdMob banner wrapper (AdMobManager): keeps whether the banner is initialised and shown.
+// Stand-in for the AdMob banner wrapper (AdMobManager): keeps whether the banner is initialised and shown; it lives
+// through the scenes, as the plug-in's object does (a newer one replaces it).
 using UnityEngine;
 
 public class AdMobManager : MonoBehaviour {
@@ -7,7 +8,10 @@ public class AdMobManager : MonoBehaviour {
 	public bool shown;
 
 	void Awake() {
+		if (Instance != null)
+			Destroy(Instance.gameObject);
 		Instance = this;
+		DontDestroyOnLoad(gameObject);
 	}
 
 	void OnDestroy() {

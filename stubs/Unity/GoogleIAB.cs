@@ -1,8 +1,10 @@
-// Stand-in for Prime31 Google In-App Billing (GoogleIAB, GooglePurchase, namespace P31.AliceDefine).
-// It answers unpaid: the account owns nothing unless a test puts a purchase in (testAddOwnedPurchase);
-// queryInventory finds the owned ones, consumeProduct succeeds only for an owned sku and removes it.
+// Stand-in for Prime31 Google In-App Billing (GoogleIAB, GooglePurchase, GoogleIABManager, namespace P31.AliceDefine).
+// It answers unpaid: every purchase fails; the account owns nothing unless a test puts a purchase in (testAddOwnedPurchase);
+// queryInventory finds the owned ones, consumeProduct succeeds only for an owned sku and removes it. As from the store,
+// the answers come later: GoogleIABManager raises its events half a second of game time after the call.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace P31.AliceDefine {
 	// The game only imports this namespace; a namespace with no type is not visible from another assembly.
@@ -21,29 +23,67 @@ public class GooglePurchase {
 public static class GoogleIAB {
 	static readonly List<GooglePurchase> s_owned = new List<GooglePurchase>();
 
-	// the results, for the billing event manager (not joined yet: nobody listens)
-	internal static event Action<List<GooglePurchase>> inventoryQueried;
-	internal static event Action<bool, string> productConsumed;
-
 	public static void init(string publicKey) {
 	}
 
 	public static void queryInventory(string[] skus) {
 		List<GooglePurchase> found = s_owned.FindAll(p => Array.IndexOf(skus, p.productId) >= 0);
-		if (inventoryQueried != null)
-			inventoryQueried(found);
+		GoogleIABManager.answer(() => GoogleIABManager.raise(GoogleIABManager.queryInventorySucceededEvent, found));
+	}
+
+	public static void purchaseProduct(string sku) {
+		GoogleIABManager.answer(() => GoogleIABManager.raise(GoogleIABManager.purchaseFailedEvent, "Purchase failed: unpaid (" + sku + ")"));
 	}
 
 	public static void consumeProduct(string sku) {
-		int i = s_owned.FindIndex(p => p.productId == sku);
-		if (i >= 0)
-			s_owned.RemoveAt(i);
-		if (productConsumed != null)
-			productConsumed(i >= 0, sku);
+		GooglePurchase p = s_owned.Find(o => o.productId == sku);
+		s_owned.Remove(p);
+		if (p != null)
+			GoogleIABManager.answer(() => GoogleIABManager.raise(GoogleIABManager.consumePurchaseSucceededEvent, p));
+		else
+			GoogleIABManager.answer(() => GoogleIABManager.raise(GoogleIABManager.consumePurchaseFailedEvent, "Item not owned: " + sku));
 	}
 
 	// Test hook: the account now owns one purchase of sku.
 	public static void testAddOwnedPurchase(string sku) {
 		s_owned.Add(new GooglePurchase(sku));
+	}
+}
+
+// Prime31's event manager: a kept object made on first use; the store's answers reach the listeners through its events.
+public class GoogleIABManager : MonoBehaviour {
+	public static Action<List<GooglePurchase>> queryInventorySucceededEvent;
+	public static Action<GooglePurchase> purchaseSucceededEvent;
+	public static Action<string> purchaseFailedEvent;
+	public static Action<GooglePurchase> consumePurchaseSucceededEvent;
+	public static Action<string> consumePurchaseFailedEvent;
+
+	static GoogleIABManager s_instance;
+	readonly List<KeyValuePair<float, Action>> m_answers = new List<KeyValuePair<float, Action>>();
+
+	internal static void answer(Action a) {
+		if (s_instance == null) {
+			GameObject go = new GameObject("GoogleIABManager");
+			DontDestroyOnLoad(go);
+			s_instance = go.AddComponent<GoogleIABManager>();
+		}
+		s_instance.m_answers.Add(new KeyValuePair<float, Action>(0.5f, a));
+	}
+
+	// listeners whose object is gone (an engine reset between tests) are skipped
+	internal static void raise<T>(Action<T> e, T arg) {
+		if (e != null)
+			foreach (Action<T> d in e.GetInvocationList())
+				if (!(d.Target is UnityEngine.Object) || (UnityEngine.Object)d.Target != null)
+					d(arg);
+	}
+
+	void Update() {
+		for (int i = 0; i < m_answers.Count; i++)
+			m_answers[i] = new KeyValuePair<float, Action>(m_answers[i].Key - Time.deltaTime, m_answers[i].Value);
+		List<KeyValuePair<float, Action>> due = m_answers.FindAll(a => a.Key <= 0f);
+		m_answers.RemoveAll(a => a.Key <= 0f);
+		foreach (KeyValuePair<float, Action> a in due)
+			a.Value();
 	}
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Unity Ads wrapper (UnityAdsManager): a shown video ends at once, not skipped, and the
-// GameState object is told so through UnityAdsVideoCompleted(rewardItemKey, skipped).
+// GameState object is told so through UnityAdsVideoCompleted(rewardItemKey, skipped). It lives through the scenes.
 using UnityEngine;
 
 public class UnityAdsManager : MonoBehaviour {
@@ -7,7 +7,10 @@ public class UnityAdsManager : MonoBehaviour {
 	public static string _strRewardTitle = "rewardedVideo";
 
 	void Awake() {
+		if (Instance != null)
+			Destroy(Instance.gameObject);
 		Instance = this;
+		DontDestroyOnLoad(gameObject);
 	}
 
 	void OnDestroy() {
