@@ -1,6 +1,6 @@
 // Stand-in for the prefab files of the bank, the purchase restore and the video reward (panel/PanelCash,
-// panel/PanelQueryInvetory, panel/PanelAdsReward) and for the scene's purchase listener object; with UNITY_INTERNET=1 it
-// starts the game's web server stand-in (ResourceServer) and maps www.games-server.example to it.
+// panel/PanelQueryInvetory, panel/PanelAdsReward) and for the GameLobby scene's Google purchase listener
+// (m_objPurchaseListener[0]); with UNITY_INTERNET=1 it starts the web server stand-in and maps www.games-server.example to it.
 using UnityEngine;
 
 public static partial class Scenes

@@ -1,7 +1,7 @@
 // Stand-in for Prime31 Google In-App Billing (GoogleIAB, GooglePurchase, GoogleIABManager, namespace P31.AliceDefine).
 // It answers unpaid: every purchase fails; the account owns nothing unless a test puts a purchase in (testAddOwnedPurchase);
 // queryInventory finds the owned ones, consumeProduct succeeds only for an owned sku and removes it. As from the store,
-// the answers come later: GoogleIABManager raises its events half a second of game time after the call.
+// the answers come later: GoogleIABManager raises its events 15 frames (half a second) after the call.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -59,7 +59,7 @@ public class GoogleIABManager : MonoBehaviour {
 	public static Action<string> consumePurchaseFailedEvent;
 
 	static GoogleIABManager s_instance;
-	readonly List<KeyValuePair<float, Action>> m_answers = new List<KeyValuePair<float, Action>>();
+	readonly List<KeyValuePair<int, Action>> m_answers = new List<KeyValuePair<int, Action>>();
 
 	internal static void answer(Action a) {
 		if (s_instance == null) {
@@ -67,7 +67,7 @@ public class GoogleIABManager : MonoBehaviour {
 			DontDestroyOnLoad(go);
 			s_instance = go.AddComponent<GoogleIABManager>();
 		}
-		s_instance.m_answers.Add(new KeyValuePair<float, Action>(0.5f, a));
+		s_instance.m_answers.Add(new KeyValuePair<int, Action>(Engine.FrameCount + 15, a));
 	}
 
 	// listeners whose object is gone (an engine reset between tests) are skipped
@@ -79,11 +79,9 @@ public class GoogleIABManager : MonoBehaviour {
 	}
 
 	void Update() {
-		for (int i = 0; i < m_answers.Count; i++)
-			m_answers[i] = new KeyValuePair<float, Action>(m_answers[i].Key - Time.deltaTime, m_answers[i].Value);
-		List<KeyValuePair<float, Action>> due = m_answers.FindAll(a => a.Key <= 0f);
-		m_answers.RemoveAll(a => a.Key <= 0f);
-		foreach (KeyValuePair<float, Action> a in due)
+		List<KeyValuePair<int, Action>> due = m_answers.FindAll(a => a.Key <= Engine.FrameCount);
+		m_answers.RemoveAll(a => a.Key <= Engine.FrameCount);
+		foreach (KeyValuePair<int, Action> a in due)
 			a.Value();
 	}
 }

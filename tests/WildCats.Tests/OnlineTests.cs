@@ -129,7 +129,7 @@ public class OnlineTests
 			string s = p.Show();
 			Assert.DoesNotContain("BtnAdsRewardOK", s);
 			Assert.Contains("label labGold: 400", s);
-			Assert.Contains("label labRemainAdsVideoTime: 0", s);
+			Assert.Matches("label labRemainAdsVideoTime: 0(5:00|4:59)", s);
 			Assert.DoesNotContain("button BtnShowAdsVideo", s);
 			GameLobby._LastAdsVideoShowTime = DateTime.Now.AddSeconds(-290);
 			p.Do("wait 1.1");
