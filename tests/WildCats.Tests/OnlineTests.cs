@@ -192,6 +192,7 @@ public class OnlineTests
 			GAEvent e = GoogleAnalytics.Instance.events.Last();
 			Assert.Equal("Battle Begin normal, stgno:8, wrdno:0", e.action + " " + e.label);
 			Assert.True(e.sent);
+			Assert.Empty(Engine.Errors);
 		}
 	}
 
