@@ -180,18 +180,41 @@ public class OnlineTests
 		}
 	}
 
-	[Fact]
-	public void Battle_begin_is_sent_online_only()
+	static string At(GameObject g)
 	{
-		using (Play p = Lobby(false)) {
-			p.Do("click butWave08", "click butGoBattle", "wait 2.1");
+		Vector3 v = GameObject.FindWithTag("MainCamera").GetComponent<Camera>().WorldToScreenPoint(g.transform.position);
+		return (int)v.x + " " + (int)v.y;
+	}
+
+	static string Sent() { GAEvent e = GoogleAnalytics.Instance.events.Last(); return e.sent + " " + e.action + " " + e.label; }
+
+	[Fact]
+	public void Battle_begin_success_and_failure_are_sent_online_only()
+	{
+		using (Play p = Lobby(false, 0)) {
+			p.Do("click butWave00", "click butGoBattle", "wait 2.1");
 			Assert.Empty(GoogleAnalytics.Instance.events);
 		}
-		using (Play p = Lobby(true)) {
-			p.Do("click butWave08", "click butGoBattle", "wait 2.1");
-			GAEvent e = GoogleAnalytics.Instance.events.Last();
-			Assert.Equal("Battle Begin normal, stgno:8, wrdno:0", e.action + " " + e.label);
-			Assert.True(e.sent);
+		using (Play p = Lobby(true, 0)) {
+			p.Do("click butWave00", "click butGoBattle", "wait 2.1");
+			Assert.Equal("True Battle Begin normal, stgno:0, wrdno:0", Sent());
+			p.Do("wait 9");
+			for (int t = 0; t < 50 && GameRuns.m_state == GameRuns.GameState.Run; t++) {
+				foreach (GameObject h in GClient.m_armies)
+					if (GClient.m_mobs.Length > 0 && h.GetComponent<GPlayer>().m_atype != 1) p.Do("press " + At(h), "press " + At(GClient.m_mobs[0]), "release");
+				p.Do("wait 3");
+			}
+			Assert.Equal("True Battle Success normal, stgno:0, wrdno:0", Sent());
+			Assert.Empty(Engine.Errors);
+		}
+		using (Play p = new Play(online: true)) {
+			define.Instance.initialize();
+			define._worldno = GameRuns.m_worldno = 3;
+			define._stageno = GameRuns.m_waveno = 1;
+			GameLobby._Eventtype = 0;
+			Engine.LoadLevel("GameRuns");
+			for (int t = 0; t < 200 && GameRuns.m_state != GameRuns.GameState.Failed; t++) p.Do("wait 1");
+			Assert.Equal("True Battle Failed normal, stgno:1, wrdno:3", Sent());
 			Assert.Empty(Engine.Errors);
 		}
 	}
