@@ -62,6 +62,7 @@ public static partial class Scenes
 			c.gameObject.SetActive(false);
 		Kit.Fill(s, s.transform, Len("m_snd", 12, "m_objPurchaseListener", 2), "m_panels[1]", "m_panels[2]", "m_panels[3]", "m_panels[4]",
 			"m_panels[5]", "m_panels[6]", "m_panels[7]", "m_panels[8]");
+		s.m_objPurchaseListener[0].AddComponent<GooglePurchaseListener>();
 	}
 
 	static GameObject PanelEvent()

@@ -1,6 +1,5 @@
 // Stand-in for the prefab files of the bank, the purchase restore and the video reward (panel/PanelCash,
-// panel/PanelQueryInvetory, panel/PanelAdsReward) and for the GameLobby scene's Google purchase listener
-// (m_objPurchaseListener[0]); with UNITY_INTERNET=1 it starts the web server stand-in and maps www.games-server.example to it.
+// panel/PanelQueryInvetory, panel/PanelAdsReward); with UNITY_INTERNET=1 it starts the web server stand-in and maps www.games-server.example to it.
 using UnityEngine;
 
 public static partial class Scenes
@@ -18,10 +17,6 @@ public static partial class Scenes
 			p.m_strGold = Kit.Obj<UILabel>("labAdsRewardGold", p.transform);
 			p.m_BtnOK = Clickable("BtnAdsRewardOK", p.transform, 0, -100);
 			return p.gameObject;
-		});
-		Engine.RegisterScene("GameLobby", () => {
-			GameLobby();
-			GameObject.FindWithTag("GameState").GetComponent<GameLobby>().m_objPurchaseListener[0].AddComponent<GooglePurchaseListener>();
 		});
 		if (Application.internetReachability == NetworkReachability.NotReachable) return;
 		ResourceServer.Start();
