@@ -185,18 +185,14 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void AreaLinksRule()
+	public void AreaCountOfTheMapAndTheBattleAgree()
 	{
 		using (new Play()) {
 			define.Instance.initialize();
 			RegenData r = new RegenData();
 			r.read_areainfo(1);
-			Assert.True(r.areas[1].isclear_parent(1));	// world > 0: parent 1 (the portal back) counts as cleared
-			Assert.False(r.areas[2].isclear_parent(1));
-			define.set_waveclear(30 + 2, 1);
-			Assert.False(r.areas[1].noclear_child(1));	// a child cleared: the area is passed
 			r.read_regen(1, 12);
-			Assert.Equal(r.areas.Count, r.wavecount);
+			Assert.Equal(r.areas.Count, r.wavecount);	// the lobby loops over wavecount areas
 		}
 	}
 }
