@@ -112,7 +112,7 @@ namespace SmoothMoves {
 				Stop();
 		}
 
-		void Update() {
+		void LateUpdate() {
 			AnimationStateSM clip = m_current;
 			if (clip == null)
 				return;

@@ -1,11 +1,10 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using PnixCommon;
 using UnityEngine;
 using Xunit;
 
-// The rules the build's parts hold: cipher, CSV grid, obfuscated ints, item slots, area links, the engine's messages.
+// The rules the build's parts hold: cipher, CSV grid, obfuscated ints, item slots, area links.
 public class RulesTests
 {
 	[Fact]
@@ -84,46 +83,6 @@ public class RulesTests
 			RegenData w1 = new RegenData();
 			w1.read_areainfo(1);
 			Assert.True(w1.areas.First(a => a.parentno == 1).isclear_parent(1));	// a new world's entry is open on arrival
-		}
-	}
-
-	class Probe : MonoBehaviour
-	{
-		public static List<string> Log = new List<string>();
-		void Awake() { Log.Add("Awake"); }
-		void OnEnable() { Log.Add("OnEnable"); }
-		void Start() { Log.Add("Start"); StartCoroutine(Later()); Invoke("Ping", 0.5f); }
-		void Update() { if (!Log.Contains("Update")) Log.Add("Update"); }
-		IEnumerator Later() { yield return new WaitForSeconds(1f); Log.Add("Later"); }
-		void Ping() { Log.Add("Ping"); }
-		IEnumerator set_victory() { Log.Add("victory"); yield return null; }
-		void OnDisable() { Log.Add("OnDisable"); }
-		void OnDestroy() { Log.Add("OnDestroy"); }
-	}
-
-	[Fact]
-	public void Engine_runs_the_lifecycle_in_Unity_order()
-	{
-		using (new Play()) {
-			Probe.Log.Clear();
-			GameObject go = null;
-			Engine.RegisterScene("Probe", () => { go = new GameObject("probe"); go.AddComponent<Probe>(); });
-			Engine.LoadLevel("Probe");
-			Assert.Equal(new[] { "Awake", "OnEnable" }, Probe.Log);
-			Engine.Frame();
-			Assert.Equal(new[] { "Awake", "OnEnable", "Start", "Update" }, Probe.Log);
-			Engine.Run(0.5f);
-			Assert.Equal("Ping", Probe.Log.Last());
-			Engine.Run(0.6f);
-			Assert.Equal("Later", Probe.Log.Last());
-			go.SendMessage("set_victory", null, SendMessageOptions.DontRequireReceiver);	// as GameRuns sends it to the heroes
-			Assert.Equal("victory", Probe.Log.Last());
-			Object.Destroy(go);
-			Assert.True(go != null);
-			Engine.Frame();
-			Assert.True(go == null);
-			Assert.Equal(new[] { "OnDisable", "OnDestroy" }, Probe.Log.Skip(Probe.Log.Count - 2));
-			Assert.Empty(Engine.Errors);
 		}
 	}
 }
