@@ -124,6 +124,8 @@ public class DataTests
 			foreach (aBattle b in BattleData.arrays) {
 				Assert.True(b.maxno >= 1);
 				Assert.All(b.mobs, m => Assert.InRange(m, 0, 19));
+				// one that stands still is put on the field by its appear (GMob.create_enemy), else nothing reaches it
+				Assert.All(b.mobs.Where(m => MobData.arrays[m].atype == 7 || MobData.arrays[m].mov == 0), m => Assert.Contains(m, new[] { 2, 4, 10, 13 }));
 				if (b.isturn == 0) Assert.True(b.mobs.Count >= b.maxno);
 			}
 			for (int w = 0; w < 4; w++) {
