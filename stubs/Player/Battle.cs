@@ -43,7 +43,12 @@ public static partial class Scenes
 		});
 		foreach (string r in new[] { "gameclear", "gamefailed" }) {
 			string n = r;
-			Engine.RegisterPrefab("prefabs/" + n, () => { UILabel l = Kit.Obj<UILabel>(n, null); l.text = n; return l.gameObject; });
+			Engine.RegisterPrefab("prefabs/" + n, () => {
+				UILabel l = Kit.Obj<UILabel>(n, null);
+				l.text = n;
+				if (n == "gameclear") l.gameObject.AddComponent<GameClearEvents>();
+				return l.gameObject;
+			});
 		}
 	}
 
@@ -103,7 +108,26 @@ public static partial class Scenes
 		s.m_bootyicon = Kit.Obj<UISprite>("bootyicon", res, 0, -120);
 		s.m_bootyitem = new UISprite[] { Kit.Obj<UISprite>("bootyitem0", res, 0, -120), Kit.Obj<UISprite>("bootyitem1", res, 0, -120) };
 		s.m_imggameclear = new UISprite[] { Kit.Obj<UISprite>("imggameclear0", res), Kit.Obj<UISprite>("imggameclear1", res) };
+		foreach (UIWidget w in new UIWidget[] { s.m_strGold, s.m_strCatnip, s.m_bootyicon, s.m_bootyitem[0], s.m_bootyitem[1], s.m_imggameclear[0], s.m_imggameclear[1] })
+			w.gameObject.SetActive(false);	// step_gameclear shows them
 		s.m_resultBack.SetActive(false);
 		Kit.Fill(s, s.transform, Len("m_snd", 44));
+	}
+}
+
+// The events of the result's animation (prefabs/gameclear): step_gameclear 0, 1, 2 to the GameState object, a second apart.
+public class GameClearEvents : MonoBehaviour
+{
+	static readonly float[] m_times = { 1.5f, 2.5f, 3.5f };
+	float m_timer;
+	int m_step;
+
+	void Update()
+	{
+		m_timer += Time.deltaTime;
+		for (; m_step < m_times.Length && m_timer >= m_times[m_step]; m_step++) {
+			GameObject state = GameObject.FindWithTag("GameState");
+			if (state != null) state.SendMessage("step_gameclear", m_step);
+		}
 	}
 }

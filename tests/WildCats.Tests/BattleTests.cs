@@ -60,7 +60,7 @@ public class BattleTests
 				GameObject to = h.GetComponent<GPlayer>().m_atype == 1 ? GClient.m_armies[0] : GClient.m_mobs[0];
 				if (to != h) Drag(p, h, At(to));
 			}
-			for (int i = 0; i < 30; i++) {
+			for (int i = 0; i < 30 && GameRuns.m_state == GameRuns.GameState.Run; i++) {
 				p.Do("wait 0.1");
 				if (tick != null) tick();
 			}
@@ -141,7 +141,14 @@ public class BattleTests
 			string s = p.Show();
 			Assert.Contains("label gameclear(Clone): gameclear", s);
 			Assert.Contains("label labGold: 40", s);
-			Assert.Contains("label labCatnip: 2", s);
+			Assert.DoesNotContain("labCatnip", s);
+			Assert.NotNull(GameObject.Find("imggameclear0"));
+			Assert.Null(GameObject.Find("imggameclear1"));
+			p.Do("wait 1");
+			Assert.Contains("label labCatnip: 2", p.Show());
+			Assert.NotNull(GameObject.Find("imggameclear1"));
+			p.Do("wait 1");
+			Assert.Null(GameObject.Find("bootyicon"));	// no booty this time
 			Assert.Equal(1, define.get_waveclear(0));
 			Assert.Equal(1, define._stageno);
 			p.Do("wait 7");
@@ -168,7 +175,9 @@ public class BattleTests
 			Until(p, GameRuns.GameState.Failed, 200);
 			Assert.Contains("label gamefailed(Clone): gamefailed", p.Show());
 			Assert.Empty(GClient.m_armies);
-			p.Do("wait 8");
+			p.Do("wait 2");
+			Assert.DoesNotContain("labGold", p.Show());
+			p.Do("wait 6");
 			Assert.Equal("GameLobby", Engine.LoadedLevel);
 			Assert.Equal(coin, define._coin);
 			Assert.Equal(0, define.get_waveclear(3 * 30 + 1));
@@ -269,7 +278,7 @@ public class BattleTests
 			Assert.Equal(GameRuns.GameState.GameClear, GameRuns.m_state);
 			Assert.Equal(1, define._worldno);
 			Assert.Equal(1, define._stageno);
-			p.Do("wait 2");
+			p.Do("wait 3");
 			Assert.Contains("label labGold: 240", p.Show());
 			Assert.Contains("label labCatnip: 12", p.Show());
 			Assert.Empty(Engine.Errors);
@@ -292,6 +301,9 @@ public class BattleTests
 			Fight(p, 170);
 			Assert.Equal(GameRuns.GameState.GameClear, GameRuns.m_state);
 			Assert.Contains(define._inven, i => i.idx == 118);
+			p.Do("wait 4");
+			Assert.NotNull(GameObject.Find("bootyicon"));
+			Assert.NotNull(GameObject.Find("bootyitem0"));
 			Assert.Empty(Engine.Errors);
 		}
 		using (Play p = Battle(0, 3, new[] { 1, 7 }, true, 1)) {
