@@ -88,8 +88,8 @@ public static partial class Scenes
 		s.m_butActiveSkill = new UIImageButton[3];
 		s.m_slidActiveskill = new UISlider[3];
 		for (int i = 0; i < 3; i++) {
-			s.m_butActiveSkill[i] = Kit.ImageButton("butActiveSkill" + i, hud, -420 + i * 90, -280, 80, 80);
-			s.m_slidActiveskill[i] = Slider("slidActiveSkill" + i, hud, -420 + i * 90, -280);
+			s.m_butActiveSkill[i] = Kit.ImageButton("butActiveSkill" + i, hud, -420 + i * 90, -300, 70, 70);	// below the battlefield (screen y 60 up)
+			s.m_slidActiveskill[i] = Slider("slidActiveSkill" + i, hud, -420 + i * 90, -300);
 		}
 		s.m_butTempGameClear = Kit.ImageButton("butTempGameClear", hud, 430, 180);
 		s.m_objLeftTop = Kit.Obj("LeftTop", hud, -400, 280);
