@@ -50,16 +50,29 @@ public static class Player
 		}
 	}
 
-	// The UICamera part: press, release and click on the named object, when it is active and its collider enabled.
+	// The UICamera part: a finger tap on the named object, when it is active and its collider enabled: down at its
+	// screen point with OnPress for a frame, then up with OnPress and OnClick.
 	public static bool Click(string name)
 	{
 		GameObject go = GameObject.Find(name);
 		if (go == null || go.collider == null || !go.collider.enabled) { Out.WriteLine("no button " + name); return false; }
+		Vector3 at = ScreenPoint(go);
+		Engine.SetPointer(true, at.x, at.y);
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Engine.Frame();
+		Engine.SetPointer(false);
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 		Engine.Frame();
 		return true;
+	}
+
+	// Where a UI object is on the screen, through the camera above it.
+	static Vector3 ScreenPoint(GameObject g)
+	{
+		Transform t = g.transform;
+		while (t != null && t.GetComponent<Camera>() == null) t = t.parent;
+		return t != null ? t.GetComponent<Camera>().WorldToScreenPoint(g.transform.position) : g.transform.position;
 	}
 
 	public static void Show()
@@ -75,9 +88,7 @@ public static class Player
 		foreach (GameObject g in live)
 			if (g.GetComponent<UIWidget>() != null && g.collider != null && g.collider.enabled) {
 				UISprite sp = g.GetComponent<UISprite>();
-				Transform t = g.transform;
-				while (t != null && t.GetComponent<Camera>() == null) t = t.parent;
-				Vector3 at = t != null ? t.GetComponent<Camera>().WorldToScreenPoint(g.transform.position) : g.transform.position;
+				Vector3 at = ScreenPoint(g);
 				Out.WriteLine(string.Format("button {0}{3} at {1:F0},{2:F0}", g.name, at.x, at.y, sp != null && sp.alpha > 0 && !string.IsNullOrEmpty(sp.spriteName) ? " (" + sp.spriteName + ")" : ""));
 			}
 		GameObject camObj = GameObject.FindWithTag("MainCamera");

@@ -227,7 +227,7 @@ public class BattleTests
 			int hp = mob.m_chp;
 			p.Do("click butActiveSkill1");
 			Assert.True(GameRuns.m_timer_skillrunning > 0);
-			Assert.Equal(1f, runs.m_slidActiveskill[1].sliderValue);
+			Assert.InRange(runs.m_slidActiveskill[1].sliderValue, 0.99f, 1f);	// a frame after the tap
 			Vector3[] before = GClient.m_mobs.Select(m => m.transform.position).ToArray();
 			p.Do("wait 0.3");
 			Assert.Equal(before, GClient.m_mobs.Select(m => m.transform.position).ToArray());

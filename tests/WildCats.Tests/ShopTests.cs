@@ -91,12 +91,12 @@ public class ShopTests
 		using (Play p = Lobby(5000, 37, 1, 40, 153)) {
 			Assert.Contains("label m_smith_itemname0: Old Staff", p.Do("click BtnGoArmory").Show());
 			Assert.Contains("actor army00(Clone)", p.Show());
-			p.Do("press 630 520", "release", "click butInven00", "click BtnEquip");
+			p.Do("click butInven00", "click BtnEquip");		// a tap lifts the item and drops it back where the finger is
 			Assert.Equal(37, define._playeritem[0].idx);
 			Assert.Equal(36, define._inven[0].idx);
-			p.Do("press 720 520", "release", "click butInven01", "click BtnEquip");		// a sword: Shaun may not
+			p.Do("click butInven01", "click BtnEquip");		// a sword: Shaun may not
 			Assert.Equal(37, define._playeritem[0].idx);
-			Assert.Equal(1, define._inven[1].idx);
+			Assert.Equal(new[] { 36, 1, 40, 153 }, define._inven.Take(4).Select(i => i.idx));
 
 			p.Do("press 60 520", "release", "click butUpgrade");
 			Assert.Equal(2, define._playeritem[0].Lv);
