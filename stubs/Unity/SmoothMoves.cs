@@ -112,6 +112,7 @@ namespace SmoothMoves {
 				Stop();
 		}
 
+		// Runs after every script's Update, as Unity's animations do, so the state a trigger sets reaches the owner's OnGUI draw.
 		void LateUpdate() {
 			AnimationStateSM clip = m_current;
 			if (clip == null)
