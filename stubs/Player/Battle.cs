@@ -125,9 +125,7 @@ public class GameClearEvents : MonoBehaviour
 	void Update()
 	{
 		m_timer += Time.deltaTime;
-		for (; m_step < m_times.Length && m_timer >= m_times[m_step]; m_step++) {
-			GameObject state = GameObject.FindWithTag("GameState");
-			if (state != null) state.SendMessage("step_gameclear", m_step);
-		}
+		for (; m_step < m_times.Length && m_timer >= m_times[m_step]; m_step++)
+			GameObject.FindWithTag("GameState").SendMessage("step_gameclear", m_step);
 	}
 }
