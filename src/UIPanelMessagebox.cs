@@ -27,7 +27,8 @@ public class UIPanelMessagebox:MonoBehaviour {
 	}
 	
 	void OnDisable() {
-		m_instance = null;
+		if ( m_instance == this )
+			m_instance = null;
 	}
 	// Update is called once per frame
 	void Update () {
@@ -48,7 +49,8 @@ public class UIPanelMessagebox:MonoBehaviour {
     public static void ShowMessagebox(Transform parent, string msg, Type type, GameObject hook, int attribut) {
         if ( m_instance != null ) {
             Destroy(m_instance.gameObject);
-            return;
+            if ( m_instance.m_strMessage.Text == msg )
+                return;
         }    
         
         GameObject obj = Instantiate(Resources.Load("panel/PanelMessagebox")) as GameObject;

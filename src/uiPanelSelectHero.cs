@@ -43,6 +43,7 @@ public class UIPanelSelectHero:MonoBehaviour {
 	void OnEnable() {		
 		set_shoptext();
 		
+		m_selectplayer = 0;
 		set_herohome_contents(define._roamheros.Count > 0 ? define._roamheros[0] : -1);          
 		show_home_invendisplay();
 	}

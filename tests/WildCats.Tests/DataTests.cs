@@ -101,6 +101,24 @@ public class DataTests
 	}
 
 	[Fact]
+	public void Decimals_read_alike_on_a_phone_whose_decimal_mark_is_a_comma()
+	{
+		System.Globalization.CultureInfo was = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try {
+			using (new Play()) {
+				define.Instance.initialize();
+				RegenData r = new RegenData();
+				r.read_regen(0, 1);
+				Assert.Equal(1.05f, r.hardness);		// world00 area 2
+				Assert.Equal(1.2f, SkillData.arrays[1].runtime);
+				Assert.Equal(1.2f, ArmyData.arrays[1].maxidletime);
+			}
+		}
+		finally { System.Globalization.CultureInfo.CurrentCulture = was; }
+	}
+
+	[Fact]
 	public void Tables_keep_the_rules_the_scripts_rest_on()
 	{
 		using (new Play()) {

@@ -84,4 +84,20 @@ public class RulesTests
 			Assert.True(w1.areas.First(a => a.parentno == 1).isclear_parent(1));	// a new world's entry is open on arrival
 		}
 	}
+
+	[Fact]
+	public void Bezier_point_and_cached_image_reach_the_caller_and_the_data_folder()
+	{
+		using (Play p = new Play()) {
+			Vector3 v = Vector3.zero;
+			define.Instance.GetBezierCurv3D(ref v, new Vector3(0, 0, 0), new Vector3(1, 2, 0), new Vector3(2, 0, 4), 0.5f);
+			Assert.Equal(new Vector3(1, 1, 1), v);
+			Texture2D tex = new Texture2D(1, 1, TextureFormat.RGBA32, false), back = null;
+			tex.LoadImage(new byte[] { 1, 2, 3 });
+			define.Instance.SaveImageToLocal("http://www.games-server.example/moregame/banner.png", tex);
+			Assert.True(System.IO.File.Exists(System.IO.Path.Combine(p.Dir, "banner.png")));
+			Assert.True(define.Instance.GetImageFromLocal("http://www.games-server.example/moregame/banner.png", ref back));
+			Assert.Equal(new byte[] { 1, 2, 3 }, back.EncodeToPNG());
+		}
+	}
 }

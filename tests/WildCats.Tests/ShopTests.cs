@@ -51,11 +51,11 @@ public class ShopTests
 			Assert.Contains("label m_shopitemname0: " + Text(a0.idx), s);
 			Assert.Contains("label m_shop_gold2: " + price, s);
 			Assert.Contains((slots[0].opvalue[0] > 0 ? "label m_shop_value_magic1: " : "label m_shop_value1: ") + a0.get_mainpoint(1), s);
-			p.Do("click BtnBuy");
+			p.Do("click BtnBuy", "click BtnBuy");		// again on the emptied shop slot: nothing
 			Assert.Equal(5000 - price, define._coin);
 			Assert.Equal(a0.idx, define._inven[3].idx);
 
-			p.Do("press 630 520", "release", "click BtnSell");
+			p.Do("press 630 520", "release", "click BtnSell", "click BtnSell");
 			Assert.Equal(5000 - price + 50, define._coin);
 			Assert.Equal(0, define._inven[0].idx);
 
@@ -114,6 +114,11 @@ public class ShopTests
 			Assert.Contains("label m_smith_value_option0: ", p.Show());
 			Closed(p, "butBackFromShop");
 		}
+		using (Play p = Lobby(5000, 153)) {
+			p.Do("click BtnGoArmory", "click butUpgrade");		// Shaun's staff is selected, a ticket lies in inventory 0
+			Assert.Equal(2, define._playeritem[0].Lv);
+			Assert.Equal(153, define._inven[0].idx);
+		}
 	}
 
 	[Fact]
@@ -138,6 +143,12 @@ public class ShopTests
 			Assert.Equal(3, define.get_skillLv(11));
 			Assert.False(Player.Click("butSkillUpgrade"));		// level 3 is the top
 			Assert.Contains("label m_skill_lv0: 3", p.Show());
+			p.Do("click butSkillHero2");		// an empty hero slot
+			Closed(p, "butBackToWorld");
+			int lv = define.get_skillLv(0);
+			Assert.Contains("label m_skill_lv0: " + lv, p.Do("click BtnGoSkills").Show());	// opens on Shaun again
+			p.Do("click butSkillUpgrade");
+			Assert.Equal(lv + 1, define.get_skillLv(0));
 			Closed(p, "butBackToWorld");
 		}
 	}
@@ -150,6 +161,8 @@ public class ShopTests
 			Assert.Contains("label m_home_itemname0: " + Text(323), p.Do("click BtnGoHeros").Show());
 			Assert.Contains("label m_home_itemname0: " + Text(324), p.Do("click butRoamRight").Show());
 			Assert.Contains("label m_home_itemname0: " + Text(323), p.Do("click butRoamLeft").Show());
+			p.Do("click butRoamRight", "click butBackFromHome");
+			Assert.Contains("label m_home_itemname0: " + Text(323), p.Do("click BtnGoHeros").Show());	// opens on the first again
 			p.Do("click butRoamRight", "click butEmploy");
 			Assert.Equal(2100, define._coin);
 			Assert.Equal(4, define._holdheros[0]);
@@ -181,6 +194,8 @@ public class ShopTests
 			Assert.Equal(50, define._coin);
 			p.Do("click butHomeHero3", "click BtnYes", "wait 0.5");
 			Assert.Contains("label labMessage: " + Text(628), p.Show());
+			Assert.Contains("label labMessage: Are you sure quit?", p.Do("key Escape").Show());	// the back key over a message
+			Assert.DoesNotContain("labMessage", p.Do("key Escape", "wait 0.1").Show());
 			Assert.Equal(3, define._playercount);
 			Assert.Equal(50, define._coin);
 			Assert.Empty(Engine.Errors);

@@ -76,6 +76,7 @@ public class GameLogo : GameBasic {
     IEnumerator ResourceCheckCallback(WWW www)
     {
         yield return www;
+        define.Instance.PlayWave(audio, m_snd[0]);
 
         string      strJson = AESEncryption.AES_decrypt(www.text);
         if(www.error == null && strJson.Contains("result")) {

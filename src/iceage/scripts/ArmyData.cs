@@ -29,7 +29,7 @@ public class ArmyData
 			ar.cost 		= int.Parse(grid[9,y]);
 			ar.atype 		= int.Parse(grid[11,y]);
 			ar.aggle 		= int.Parse(grid[12,y]);
-			ar.maxidletime 	= float.Parse(grid[13,y]);
+			ar.maxidletime 	= float.Parse(grid[13,y], System.Globalization.CultureInfo.InvariantCulture);
 			string[] sk 	= def.split_string("_",grid[10,y]);
 			for(int i=0; i<11; i++) ar.skill[i] = int.Parse (sk[i]);
 			arrays.Add(ar);

@@ -39,7 +39,7 @@ public class MobData
 			ar.isboss = int.Parse (grid[5,y]);
 			ar.atype = int.Parse (grid[6,y]);
 			ar.aggle = int.Parse (grid[7,y]);
-			ar.maxidletime = float.Parse(grid[10,y]);
+			ar.maxidletime = float.Parse(grid[10,y], System.Globalization.CultureInfo.InvariantCulture);
 
 			string[] sk 	= def.split_string("_",grid[8,y]);
 			ar.clr[0] = int.Parse (sk[0])/255.0f;

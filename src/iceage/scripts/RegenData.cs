@@ -64,7 +64,7 @@ public class RegenData
 			string[] sk 	= def.split_string("_",grid[1,pos]);
 			foreach(string s in sk) warsno.Add (int.Parse(s));
 			idx            = int.Parse (grid[0,pos]) - 1;
-			hardness       = float.Parse(grid[2,pos]);
+			hardness       = float.Parse(grid[2,pos], System.Globalization.CultureInfo.InvariantCulture);
 			awardcoin      = int.Parse(grid[3,pos]);
 			shoprank       = int.Parse(grid[4,pos]);
 			maxmobcount    = int.Parse(grid[5,pos]);

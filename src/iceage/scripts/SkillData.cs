@@ -63,11 +63,11 @@ public class SkillData
 			sk.idx		= int.Parse(grid[0,y]);
 			sk.kind		= int.Parse(grid[2,y]);
 			sk.image	= grid[3,y];
-			sk.cooltime	= float.Parse(grid[4,y]);
-			sk.runtime	= float.Parse(grid[5,y]);
+			sk.cooltime	= float.Parse(grid[4,y], System.Globalization.CultureInfo.InvariantCulture);
+			sk.runtime	= float.Parse(grid[5,y], System.Globalization.CultureInfo.InvariantCulture);
 			string[] pt = def.split_string("_",grid[6,y]);
 			sk.point = new float[pt.Length];
-			for(int i=0; i<pt.Length; i++) sk.point[i] = float.Parse(pt[i]);
+			for(int i=0; i<pt.Length; i++) sk.point[i] = float.Parse(pt[i], System.Globalization.CultureInfo.InvariantCulture);
 			string[] cn = def.split_string("_",grid[7,y]);
 			sk.catnip = new int[cn.Length];
 			for(int i=0; i<cn.Length; i++) sk.catnip[i] = int.Parse(cn[i]);

@@ -567,6 +567,7 @@ public class define : MonoBehaviour
                 
                 StreamReader sr = new StreamReader(savefilename);
                 string src = sr.ReadToEnd();
+                sr.Close();
                 
                 string xmlStr = PushEncryptor.Decrypt(src); // 암호화 되어 있는 것을 디코드한다.
                 
@@ -606,7 +607,6 @@ public class define : MonoBehaviour
                 }
 
 				string enc = PushEncryptor.Encrypt( xmlDoc.OuterXml );
-                sr.Close();
                 m.Close();
 
                 StreamWriter sw = new StreamWriter(dataPath + "/lang_wildcats.dat");
@@ -829,6 +829,7 @@ public class define : MonoBehaviour
         }
         StreamReader sr = new StreamReader(dataPath + "/lang_wildcats.dat");
         string nstr = sr.ReadToEnd();
+        sr.Close();
 
         if (nstr != null && nstr.Length > 0)
         {
@@ -892,7 +893,6 @@ public class define : MonoBehaviour
             }
             
             m.Close();
-            sr.Close();
         }
     }
 
@@ -1013,7 +1013,7 @@ public class define : MonoBehaviour
 		return false;
 	}
 	
-	public void GetBezierCurv3D(Vector3 outv, Vector3 p1, Vector3 p2, Vector3 p3, float t)
+	public void GetBezierCurv3D(ref Vector3 outv, Vector3 p1, Vector3 p2, Vector3 p3, float t)
 	{
 		float tt = t * t;
 		float t1 = 1 - t;
@@ -1193,7 +1193,7 @@ public class define : MonoBehaviour
 		
 		string filename = Path.GetFileName( imageURL );
 		string path = dataPath;
-		string filepath = path + filename;
+		string filepath = path + "/" + filename;
 
 		byte[] bytes = tex.EncodeToPNG();
 	
@@ -1210,7 +1210,7 @@ public class define : MonoBehaviour
 			return false;
 		
 		string filename = Path.GetFileName( imageURL );
-		string filepath = dataPath + filename;
+		string filepath = dataPath + "/" + filename;
 
 		if ( File.Exists( filepath ) == true )
 		{

@@ -720,6 +720,8 @@ public class GameLobby : GameBasic {
 
 		if (Application.internetReachability == NetworkReachability.NotReachable) {
 			UIPanelMessagebox.ShowMessagebox(m_cameras[0].transform, "If you see the Video, you can get some gold.");
+			m_objAdsVideoGoldFree.SetActive(true);
+			m_strRemainAdsVideoTime.gameObject.SetActive(false);
 		} else {
 			UnityAdsManager.Instance.ShowUnityAdsVedio();
 

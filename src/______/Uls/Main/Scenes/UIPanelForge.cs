@@ -585,7 +585,7 @@ public class UIPanelForge : MonoBehaviour {
 		if (m_selectslot.idx == 0 || m_selectslot.Lv >= 3)
 			return;
 
-		if (m_sourceslot >= 0 && define._inven[m_sourceslot].idx == MagicTicketIdx) {
+		if (m_sourceslot >= 0 && define._inven[m_sourceslot] == m_selectslot && m_selectslot.idx == MagicTicketIdx) {
 			onClickMagicTicket();
 			return;
 		}

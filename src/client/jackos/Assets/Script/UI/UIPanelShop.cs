@@ -491,6 +491,8 @@ public class UIPanelShop : MonoBehaviour
 		int idx = slot.idx;
 		if(idx >= 1000)
 			idx -= 1000;
+		if(idx == 0)
+			return false;
 
 		aItem LA = ItemData.arrays[idx - 1];
 		if(isBuy) {

@@ -43,6 +43,7 @@ public class UIPanelSkillShop : MonoBehaviour
 	void OnEnable()
 	{
 		m_sourceslot = 0;
+		m_selectplayer = 0;
 
 		aArmy LA = ArmyData.arrays[define._players[0]];
 		set_shoptext();
@@ -157,7 +158,7 @@ public class UIPanelSkillShop : MonoBehaviour
 		m_lobby.play_wave(0);
 
 		for(int i = 0; i < 4; i++) {
-			if(go == m_skill_players[i].gameObject) {
+			if(go == m_skill_players[i].gameObject && i < define._players.Count) {
 				m_selectplayer = i;
 				m_sourceslot = 0;
 
