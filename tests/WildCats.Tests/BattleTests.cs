@@ -109,7 +109,12 @@ public class BattleTests
 				define._worldno = c[0];
 				define._stageno = c[1];
 				int coin = define._coin;
+				p.Do("key Z");									// a release build: no cheat
+				Assert.NotEqual(GameRuns.GameState.GameClear, GameRuns.m_state);
+				Assert.Equal(coin, define._coin);
+				define.debug = true;
 				p.Do("key Z");
+				define.debug = false;
 				Assert.Equal(coin + c[2], define._coin);
 				Assert.Equal(c[0], define._worldno);
 			}
@@ -314,7 +319,9 @@ public class BattleTests
 			string s = p.Show();
 			Assert.Contains("label labEventMin: 00", s);
 			Assert.Contains("label labEventSec: :00", s);
+			define.debug = true;
 			p.Do("key Z");
+			define.debug = false;
 			Assert.Contains("label gamefailed(Clone): gamefailed", p.Show());
 			Assert.Equal(coin, define._coin);
 			Assert.DoesNotContain(define._inven, i => i.idx == 118);

@@ -1057,7 +1057,7 @@ public class GameRuns : GameBasic
 			return;
 		}
 
-		if (Input.GetKeyUp(KeyCode.Z))
+		if (define.debug && Input.GetKeyUp(KeyCode.Z))
 		{
 			set_gameclear();
 		}
