@@ -91,6 +91,8 @@ public class BattleTests
 			Assert.Equal(hp - (50 - def), g.m_chp);
 			g.set_healpoint(1000);
 			Assert.Equal(g.m_mhp, g.m_chp);
+			aSkill sk = new aSkill { Lv = 2, point = new[] { 1f, 1.5f, 2f } };
+			Assert.Equal(g.m_atk + (int)(g.m_atk * 1.5f), g.get_atk(sk));	// a skill's fractional point counts
 			GMob m = ((GameObject)Object.Instantiate(Resources.Load("prefabs/m03"))).GetComponent<GMob>();
 			m.create_enemy(3, 99, 400, -300, 1.5f);
 			Assert.Equal(330, m.m_mhp);

@@ -62,7 +62,7 @@ public class GPlayer : global::GClient {
 		int result = m_atk;
 
         if (skill != null) {
-            result += (int)(result * (int)skill.get_point());
+            result += (int)(result * skill.get_point());
         }
         else {
             GTimeEvent evt = find_skillevent(GTimeEvent.EType.SongOfWarrior);
@@ -1084,7 +1084,7 @@ public class GPlayer : global::GClient {
 					for(int i=0; i < 4; i++)
 						monster.m_agglepoint[i] = 0;
                     
-					int point = (int)((skidx == 1)?m_activeskill[0].get_point():m_activeskill[1].get_point())*100;
+					int point = (int)(((skidx == 1)?m_activeskill[0].get_point():m_activeskill[1].get_point())*100);
 					monster.m_agglepoint[m_idnr] = point;
 					monster.set_target(gameObject);
 					
