@@ -247,6 +247,22 @@ public class BattleTests
 			Assert.Equal(0f, GameRuns.m_timer_skillrunning);
 			Assert.Empty(Engine.Errors);
 		}
+		using (Play p = Battle(0, 0, skill: 2)) {		// the hero chosen after the skill's order dies before it runs
+			GPlayer shaun = Hero(0).GetComponent<GPlayer>();
+			p.Do("press 480 320", "release", "wait 1");
+			Drag(p, Hero(0), At(GClient.m_mobs[0]));
+			p.Do("click butActiveSkill1", "wait 0.7");
+			Assert.True(shaun.m_haveto_skill > 0);		// not in front: he walks up first
+			p.Do("press " + At(Hero(1)), "release");
+			Hero(1).GetComponent<GPlayer>().set_damage(null, 10000);
+			p.Do("wait 0.1");
+			Assert.Null(GPlayer.m_selecthero);
+			for (int i = 0; i < 20 && shaun.m_haveto_skill > 0; i++) p.Do("wait 0.5");
+			Assert.True(GameRuns.m_timer_skillrunning > 0);
+			p.Do("wait 3");
+			Assert.Equal(0f, GameRuns.m_timer_skillrunning);
+			Assert.Empty(Engine.Errors);
+		}
 	}
 
 	[Fact]

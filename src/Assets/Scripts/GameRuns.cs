@@ -794,11 +794,8 @@ public class GameRuns : GameBasic
 
 	private void update_skill()
 	{
-		if (GPlayer.m_selecthero == null)
-			return;
-
-		GPlayer plr = GPlayer.m_selecthero.GetComponent<GPlayer>();
-		for (int j = 0; j < 3; j++)
+		GPlayer plr = GPlayer.m_selecthero == null ? null : GPlayer.m_selecthero.GetComponent<GPlayer>();
+		for (int j = 0; plr != null && j < 3; j++)
 		{
 			if (plr.m_activeskill[j].Lv > 0)
 			{
@@ -826,7 +823,7 @@ public class GameRuns : GameBasic
 			{
 				m_timer_skillrunning = 0f;
 				int type = 0;
-				if (m_startskillidx > 0)
+				if (m_startskillidx > 0 && plr != null)
 				{
 					int[] restrictSkillType =
 					{
