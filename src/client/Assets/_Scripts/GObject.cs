@@ -83,7 +83,7 @@ public class GObject : MonoBehaviour {
 	}
 	
 	public void addFlag(uint flag) {
-		if((m_flag & flag) == 0)
+		if((m_flag & flag) != flag)
 		{
 			m_flag |= flag;
 		}
@@ -93,7 +93,7 @@ public class GObject : MonoBehaviour {
 	{
 		if((m_flag & flag) != 0)
 		{
-			m_flag ^= flag;
+			m_flag &= ~flag;
 		}
 	}
 	
