@@ -141,7 +141,7 @@ public class GBoss : GClient
 		foreach (GameObject ga in GClient.m_armies)
 		{
 			GClient player = ga.GetComponent<GClient>();
-            if (chg == null || player.m_mhp < chg.m_mhp)
+            if (player.m_chp > 0 && (chg == null || player.m_chp < chg.m_chp))
             {
                 chg = player;
             }
@@ -682,7 +682,7 @@ public class GBoss : GClient
 						attobj.addFlag(GObject.EF_BLOW);
 						attobj.set_blow_velocity(ga.transform.position.x > transform.position.x ? 1.0f : -1.0f, 0.0f, 4.0f, 0.6f);
 						attobj.set_target(null);
-						GameRuns.create_body_effect(m_target, "prefabs/shockwave", 0, 0, -0.1f);
+						GameRuns.create_body_effect(ga, "prefabs/shockwave", 0, 0, -0.1f);
 					}
 				}
 			}
@@ -716,7 +716,7 @@ public class GBoss : GClient
 						attobj.set_damage(this, (int)(m_atk * 3f));
 						attobj.addFlag(GObject.EF_BLOW);
 						attobj.set_blow_velocity(ga.transform.position.x > transform.position.x ? 1.0f : -1.0f, 0.0f, 3f, 0.6f);
-						GameRuns.create_body_effect(m_target, "prefabs/skilldamage00", 0, 0, -0.1f);
+						GameRuns.create_body_effect(ga, "prefabs/skilldamage00", 0, 0, -0.1f);
 					}
 				}
 			}
@@ -831,7 +831,7 @@ public class GBoss : GClient
 						attobj.set_damage(this, (int)(m_atk * 3.5f));
 						attobj.addFlag(GObject.EF_KNOCKDOWN);
 						attobj.set_blow_velocity(ga.transform.position.x > transform.position.x ? 1.0f : -1.0f, 0.0f, 2f, 0.8f);
-						GameRuns.create_body_effect(m_target, "prefabs/shockwave", 0, 0, -0.1f);
+						GameRuns.create_body_effect(ga, "prefabs/shockwave", 0, 0, -0.1f);
 					}
 				}
 			}
