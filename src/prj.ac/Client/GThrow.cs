@@ -181,7 +181,7 @@ public class GThrow : MonoBehaviour {
 				if(m_bogantype++==0) {
 					m_bogantype=1;
 					m_delta=0;
-					m_explo_time=2.2f;
+					if(m_explo_time<=0) m_explo_time=2.2f;
 					m_shadow.gameObject.SetActive(true);
 				}
 			}
