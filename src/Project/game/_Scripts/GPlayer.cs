@@ -1216,7 +1216,7 @@ public class GPlayer : global::GClient {
 						tg.set_blow_velocity(m_target.transform.position.x>transform.position.x?1f:-1f, 0, 7f, 0.8f);
 					}
 					else{
-						m_runs.play_wave(27 + Random.Range(0, 1));
+						m_runs.play_wave(27 + Random.Range(0, 2));
 						if(!tg.m_badstatus)
 							m_timer_pushing = 0.1f;
 					}
