@@ -654,7 +654,7 @@ public abstract class GClient: GObject
 		int max = m_anim.GetClipCount();
         for (int i = 0; i < max; i++)
         {
-			m_anispeed[i] = m_anim[i].speed;
+			m_anispeed[i] = speed;
 			m_anim[i].speed = speed;
 		}
     }
