@@ -1245,7 +1245,7 @@ public class GameRuns : GameBasic
 				g.create_enemy(kind, m_enemycount++, gax[appearcount], warx[appearcount], m_regen.hardness);
 			}
 
-			if (++m_enemycount >= 20000)
+			if (m_enemycount >= 20000)
 			{
 				m_enemycount = 11;
 			}

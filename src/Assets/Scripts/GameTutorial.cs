@@ -842,7 +842,7 @@ public class GameTutorial : GameBasic
             GMob mob = go.GetComponent<GMob>();
             mob.create_enemy(kind, GameRuns.m_enemycount ++, posx[perfect], posy[perfect], 1.0f);
 
-            if ((GameRuns.m_enemycount += 1) >= 20000)
+            if (GameRuns.m_enemycount >= 20000)
                 GameRuns.m_enemycount = 11;
         }
 
