@@ -577,7 +577,7 @@ public class GameTutorial : GameBasic
             {
                 update_move_handfocus(GPlayer.m_selecthero.transform.position, m_circle[0].transform.position, 100, 50);
 
-                GPlayer player0 = GClient.m_armies[0].GetComponent<GPlayer>();
+                GPlayer player0 = GPlayer.m_selecthero.GetComponent<GPlayer>();
                 if(player0.m_state == GClient.State.Idle && define.Instance.get_distance(GPlayer.m_selecthero, m_circle[0]) < 50)
                 {
                     m_step_explaian ++;
