@@ -91,6 +91,8 @@ public class BattleTests
 			Assert.Equal(hp - (50 - def), g.m_chp);
 			g.set_healpoint(1000);
 			Assert.Equal(g.m_mhp, g.m_chp);
+			aSkill sk = new aSkill { Lv = 2, point = new[] { 1f, 1.5f, 2f } };
+			Assert.Equal(g.m_atk + (int)(g.m_atk * 1.5f), g.get_atk(sk));	// a skill's fractional point counts
 			GMob m = ((GameObject)Object.Instantiate(Resources.Load("prefabs/m03"))).GetComponent<GMob>();
 			m.create_enemy(3, 99, 400, -300, 1.5f);
 			Assert.Equal(330, m.m_mhp);
@@ -109,7 +111,12 @@ public class BattleTests
 				define._worldno = c[0];
 				define._stageno = c[1];
 				int coin = define._coin;
+				p.Do("key Z");									// a release build: no cheat
+				Assert.NotEqual(GameRuns.GameState.GameClear, GameRuns.m_state);
+				Assert.Equal(coin, define._coin);
+				define.debug = true;
 				p.Do("key Z");
+				define.debug = false;
 				Assert.Equal(coin + c[2], define._coin);
 				Assert.Equal(c[0], define._worldno);
 			}
@@ -240,6 +247,22 @@ public class BattleTests
 			Assert.Equal(0f, GameRuns.m_timer_skillrunning);
 			Assert.Empty(Engine.Errors);
 		}
+		using (Play p = Battle(0, 0, skill: 2)) {		// the hero chosen after the skill's order dies before it runs
+			GPlayer shaun = Hero(0).GetComponent<GPlayer>();
+			p.Do("press 480 320", "release", "wait 1");
+			Drag(p, Hero(0), At(GClient.m_mobs[0]));
+			p.Do("click butActiveSkill1", "wait 0.7");
+			Assert.True(shaun.m_haveto_skill > 0);		// not in front: he walks up first
+			p.Do("press " + At(Hero(1)), "release");
+			Hero(1).GetComponent<GPlayer>().set_damage(null, 10000);
+			p.Do("wait 0.1");
+			Assert.Null(GPlayer.m_selecthero);
+			for (int i = 0; i < 20 && shaun.m_haveto_skill > 0; i++) p.Do("wait 0.5");
+			Assert.True(GameRuns.m_timer_skillrunning > 0);
+			p.Do("wait 3");
+			Assert.Equal(0f, GameRuns.m_timer_skillrunning);
+			Assert.Empty(Engine.Errors);
+		}
 	}
 
 	[Fact]
@@ -314,7 +337,9 @@ public class BattleTests
 			string s = p.Show();
 			Assert.Contains("label labEventMin: 00", s);
 			Assert.Contains("label labEventSec: :00", s);
+			define.debug = true;
 			p.Do("key Z");
+			define.debug = false;
 			Assert.Contains("label gamefailed(Clone): gamefailed", p.Show());
 			Assert.Equal(coin, define._coin);
 			Assert.DoesNotContain(define._inven, i => i.idx == 118);

@@ -794,11 +794,8 @@ public class GameRuns : GameBasic
 
 	private void update_skill()
 	{
-		if (GPlayer.m_selecthero == null)
-			return;
-
-		GPlayer plr = GPlayer.m_selecthero.GetComponent<GPlayer>();
-		for (int j = 0; j < 3; j++)
+		GPlayer plr = GPlayer.m_selecthero == null ? null : GPlayer.m_selecthero.GetComponent<GPlayer>();
+		for (int j = 0; plr != null && j < 3; j++)
 		{
 			if (plr.m_activeskill[j].Lv > 0)
 			{
@@ -826,7 +823,7 @@ public class GameRuns : GameBasic
 			{
 				m_timer_skillrunning = 0f;
 				int type = 0;
-				if (m_startskillidx > 0)
+				if (m_startskillidx > 0 && plr != null)
 				{
 					int[] restrictSkillType =
 					{
@@ -1057,7 +1054,7 @@ public class GameRuns : GameBasic
 			return;
 		}
 
-		if (Input.GetKeyUp(KeyCode.Z))
+		if (define.debug && Input.GetKeyUp(KeyCode.Z))
 		{
 			set_gameclear();
 		}
@@ -1248,7 +1245,7 @@ public class GameRuns : GameBasic
 				g.create_enemy(kind, m_enemycount++, gax[appearcount], warx[appearcount], m_regen.hardness);
 			}
 
-			if (++m_enemycount >= 20000)
+			if (m_enemycount >= 20000)
 			{
 				m_enemycount = 11;
 			}

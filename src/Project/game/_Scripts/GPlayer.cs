@@ -62,7 +62,7 @@ public class GPlayer : global::GClient {
 		int result = m_atk;
 
         if (skill != null) {
-            result += (int)(result * (int)skill.get_point());
+            result += (int)(result * skill.get_point());
         }
         else {
             GTimeEvent evt = find_skillevent(GTimeEvent.EType.SongOfWarrior);
@@ -1084,7 +1084,7 @@ public class GPlayer : global::GClient {
 					for(int i=0; i < 4; i++)
 						monster.m_agglepoint[i] = 0;
                     
-					int point = (int)((skidx == 1)?m_activeskill[0].get_point():m_activeskill[1].get_point())*100;
+					int point = (int)(((skidx == 1)?m_activeskill[0].get_point():m_activeskill[1].get_point())*100);
 					monster.m_agglepoint[m_idnr] = point;
 					monster.set_target(gameObject);
 					
@@ -1216,7 +1216,7 @@ public class GPlayer : global::GClient {
 						tg.set_blow_velocity(m_target.transform.position.x>transform.position.x?1f:-1f, 0, 7f, 0.8f);
 					}
 					else{
-						m_runs.play_wave(27 + Random.Range(0, 1));
+						m_runs.play_wave(27 + Random.Range(0, 2));
 						if(!tg.m_badstatus)
 							m_timer_pushing = 0.1f;
 					}
