@@ -460,7 +460,7 @@ public class GameRuns : GameBasic
 			m_lineRenderer.SetPosition(1, v2);
 		}
 
-		if (0f < m_timer_dragfocus)
+		if (0f < m_timer_dragfocus && Event.current.type == EventType.Repaint)
 		{
 			m_timer_dragfocus -= Time.deltaTime * 2f;
 			if (m_timer_dragfocus <= 0f)

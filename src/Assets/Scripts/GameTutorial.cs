@@ -281,7 +281,7 @@ public class GameTutorial : GameBasic
 			m_lineRenderer.SetPosition(1, end);
         }
 		
-		if (m_timer_dragfocus > 0.0f)
+		if (m_timer_dragfocus > 0.0f && Event.current.type == EventType.Repaint)
 		{
 			m_timer_dragfocus -= Time.deltaTime * 2.0f;
 			if (m_timer_dragfocus <= 0.0f)
