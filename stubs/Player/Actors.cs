@@ -5,7 +5,7 @@ using SmoothMoves;
 
 public static partial class Scenes
 {
-	// boss kind 20..28 -> the skill clip whose skill waits for a Ready trigger (skills 52/61/109, 57/66, 64 in mobs.cs)
+	// boss kind 20..28 -> the skill clip whose skill waits for a Ready trigger (skills 52/61/109, 57/66, 64 in GBoss.cs)
 	static readonly int[] m_bossReady = { -1, -1, 3, 4, 3, 2, 0, 0, -1 };
 
 	static void RegisterActors()
