@@ -1,4 +1,4 @@
-// Stand-in for Prime31 Google In-App Billing (GoogleIAB, GooglePurchase, GoogleIABManager, namespace P31.AliceDefine).
+// Stand-in for Prime31 Google In-App Billing (GoogleIAB, GooglePurchase, GoogleIABManager, namespace Prime31).
 // It answers unpaid: every purchase fails; the account owns nothing unless a test puts a purchase in (testAddOwnedPurchase);
 // queryInventory finds the owned ones, consumeProduct succeeds only for an owned sku and removes it. As from the store,
 // the answers come later: GoogleIABManager raises its events 15 frames (half a second) after the call.
@@ -6,9 +6,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-namespace P31.AliceDefine {
+namespace Prime31 {
 	// The game only imports this namespace; a namespace with no type is not visible from another assembly.
-	internal class AliceDefinePlaceholder {
+	internal class Placeholder {
 	}
 }
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-using P31.AliceDefine;
+using Prime31;
 
 public class GameToChange : MonoBehaviour
 {
