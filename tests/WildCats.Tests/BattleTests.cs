@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// The battle (issue 7): GameRuns, heroes, monsters, bosses, active skills, pause, results and the timed event mission.
+// The battle: GameRuns, heroes, monsters, bosses, active skills, pause, results and the timed event mission.
 public class BattleTests
 {
 	// A save with the prologue played at world/stage, then the area chosen as the lobby's Go Battle does (or from the start).

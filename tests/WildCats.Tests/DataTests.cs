@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 3: the game's tables, texts and save.
+// The game's tables, texts and save.
 public class DataTests
 {
 	[Fact]

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The lobby (issue 5): world map, area choice, event missions, going to battle, lobby tutorials, title and quit.
+// The lobby: world map, area choice, event missions, going to battle, lobby tutorials, title and quit.
 public class LobbyTests
 {
 	// A save with the prologue played, the given areas of world 0 cleared and the lobby tutorial seen unless `tutorial`.

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: the start-up ad check, the bank, restoring purchases, the ad video, the review prompt, links, analytics.
+// The start-up ad check, the bank, restoring purchases, the ad video, the review prompt, links, analytics.
 public class OnlineTests
 {
 	// From the start command to the lobby, with a save at the given area of world 0 (the areas before it cleared).

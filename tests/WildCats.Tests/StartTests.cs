@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-// Issue 4: the start, the logo, the title, the ending.
+// The start, the logo, the title, the ending.
 public class StartTests
 {
 	static Play Title(Play p)

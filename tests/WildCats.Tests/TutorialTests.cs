@@ -2,7 +2,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: the battle tutorial (GameTutorial), from a new game's title to the lobby.
+// The battle tutorial (GameTutorial), from a new game's title to the lobby.
 public class TutorialTests
 {
 	static Play New()
