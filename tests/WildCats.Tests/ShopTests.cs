@@ -16,7 +16,7 @@ public class ShopTests
 		define._tutorial_store = define._tutorial_skillshop = define._tutorial_newheros = define._isreview = 1;
 		define._coin = coin;
 		define._catnip = 300;
-		for (int i = 0; i < 16; i++) define._inven[i] = ItemSlot.create(i < items.Length ? items[i] : 0);
+		for (int i = 0; i < (int)ItemSlot.Type.Size; i++) define._inven[i] = ItemSlot.create(i < items.Length ? items[i] : 0);
 		define.Instance.save_information();
 		Engine.LoadLevel("GameLobby");
 		return p.Do("wait 1");
