@@ -543,8 +543,8 @@ public class GameRuns : GameBasic
 		m_timer_gameclear = 0f;
 		m_dragfocus.gameObject.SetActive(false);
 		m_lineRenderer.SetWidth(0f, 0f);
-		m_takecoin = (int)Mathf.RoundToInt(m_regen.awardcoin * GClient.m_goldbuff);
-		m_takecatnip = (int)Mathf.RoundToInt(m_regen.awardcatnip * GClient.m_catnipbuff);
+		m_takecoin = Mathf.RoundToInt(m_regen.awardcoin * GClient.m_goldbuff);
+		m_takecatnip = Mathf.RoundToInt(m_regen.awardcatnip * GClient.m_catnipbuff);
 		Instantiate(Resources.Load("prefabs/gameclear"));
 		if (define.get_waveclear((30 * m_worldno) + m_waveno) == 0)
 		{
@@ -1565,7 +1565,7 @@ public class GameRuns : GameBasic
 							ls.Add(i + 121);
 						}
 					}
-					aItem it = ItemData.arrays[(int)(ls[UnityEngine.Random.Range(0, ls.Count)]) - 1];
+					aItem it = ItemData.arrays[ls[UnityEngine.Random.Range(0, ls.Count)] - 1];
 					define._inven[pick] = ItemSlot.create(it.idx);
 					ls = null;
 
