@@ -513,8 +513,8 @@ public class GameRuns : GameBasic
 			}
 			else if (m_havebooty >= 3)
 			{
-				m_bootyitem[0].gameObject.SetActive(m_havebooty == 3 ? true : false);
-				m_bootyitem[1].gameObject.SetActive(m_havebooty != 3 ? true : false);
+				m_bootyitem[0].gameObject.SetActive(m_havebooty == 3);
+				m_bootyitem[1].gameObject.SetActive(m_havebooty != 3);
 			}
 			play_wave((int)Sound.Victory);
 		}
@@ -1343,7 +1343,7 @@ public class GameRuns : GameBasic
 						m_butActiveSkill[j].gameObject.SetActive(true);
 						define.Instance.set_image_NGUIImageButton(m_butActiveSkill[j], plr.m_activeskill[j].image, plr.m_activeskill[j].image);
 						define.Instance.set_image_NGUISlider(m_slidActiveskill[j], plr.m_activeskill[j].image, "skillblock");
-						m_slidActiveskill[j].gameObject.SetActive(plr.m_timer_skill[j] >= plr.m_activeskill[j].cooltime ? false : true);
+						m_slidActiveskill[j].gameObject.SetActive(plr.m_timer_skill[j] < plr.m_activeskill[j].cooltime);
 					}
 					else
 					{
