@@ -943,8 +943,7 @@ public class GameRuns : GameBasic
 			}
 			else
 			{
-				float val = Mathf.Lerp(0f, 1f, m_timer_notic);
-				m_strNotic[1].alpha = m_strNotic[0].alpha = val;
+				m_strNotic[1].alpha = m_strNotic[0].alpha = Mathf.Lerp(0f, 1f, m_timer_notic);
 			}
 		}
 
@@ -1218,16 +1217,15 @@ public class GameRuns : GameBasic
 		GameObject obj = find_charobj(path);
 		if (obj != null)
 		{
-			int getcount;
+			int appearcount;
 			if (sametime == true)
 			{
-				getcount = m_appearcount++;
+				appearcount = m_appearcount++;
 			}
 			else
 			{
-				getcount = UnityEngine.Random.Range(0, 6);
+				appearcount = UnityEngine.Random.Range(0, 6);
 			}
-			int appearcount = getcount;
 			
 			if (m_appearcount > 5)
 			{
@@ -1533,15 +1531,14 @@ public class GameRuns : GameBasic
 		if (GameLobby._Eventtype > 0 && GameLobby._Reward != null)
 		{
 			aItem it = ItemData.arrays[GameLobby._Reward.idx - 1];
-			int getsnd;
+			int type;
 			if (it.kind <= (int)ItemData.Kind.SealArmor)
-				getsnd = 1;
+				type = 1;
 			else
-				getsnd = 0;
-			int snd = getsnd;
+				type = 0;
 			define._inven[pick].copy(GameLobby._Reward);
-			m_havebooty = snd > 0 ? 3 : 4;
-			m_bootyitem[snd > 0 ? 0 : 1].spriteName = it.image;
+			m_havebooty = type > 0 ? 3 : 4;
+			m_bootyitem[type > 0 ? 0 : 1].spriteName = it.image;
 			return true;
 		}
 		else
