@@ -181,7 +181,7 @@ public class GameRuns : GameBasic
 
 		for (int j = 0; j < define._players.Count; j++)
 		{
-			bool isDead = false;
+			bool isCached = false;
 			if (define.Instance.m_players[j] == null)
 			{
 				define.Instance.m_players[j] = Instantiate(Resources.Load(string.Format("prefabs/army{0:00}", define._players[j]))) as GameObject;
@@ -189,14 +189,14 @@ public class GameRuns : GameBasic
 			}
 			else
 			{
-				isDead = true;
+				isCached = true;
 			}
 
 			define.Instance.m_players[j].SetActive(true);
 			define.Instance.setPosition(define.Instance.m_players[j].transform, pos[j].x - 600f, pos[j].y, pos[j].z);
 			define.Instance.setScale(define.Instance.m_players[j].transform, -1, 1, 1);
 			GPlayer st = define.Instance.m_players[j].GetComponent<GPlayer>();
-			st.m_disable_changeequip = isDead;
+			st.m_disable_changeequip = isCached;
 			st.create_army(j, pos[j]);
 			st.initialize();
 			if (st.find_passiveskill((int)PassiveSkill.ChivalryCount))
@@ -967,7 +967,7 @@ public class GameRuns : GameBasic
 		for (int i = 0; i < 2; i++)
 		{
 			GameObject[] orgs = i == 0 ? GClient.m_mobs : GClient.m_armies;
-			GameObject[] lasts = i == 0 ? GClient.m_armies : GClient.m_mobs;
+			GameObject[] attackers = i == 0 ? GClient.m_armies : GClient.m_mobs;
 
 			for (int x = 0; x < 10; x++)
 			{
@@ -978,9 +978,9 @@ public class GameRuns : GameBasic
 			{
 				int cnt = 0;
 
-				foreach (GameObject last in lasts)
+				foreach (GameObject attacker in attackers)
 				{
-					GClient cl = last.GetComponent<GClient>();
+					GClient cl = attacker.GetComponent<GClient>();
 					if (cl.m_target == org)
 					{
 						m_selection[cnt++] = cl;
@@ -1003,15 +1003,15 @@ public class GameRuns : GameBasic
 						for (int j = 0; j < cnt; j++)
 						{
 							int idx = -1;
-							float ix = 10000f;
+							float mindist = 10000f;
 							Vector3 cur = m_selection[j].transform.position;
 							for (int x = 0; x < pos.Count; x++)
 							{
 								float f = define.Instance.get_distance(cur.x, cur.y, org.transform.position.x + pos[x].x, org.transform.position.y + pos[x].y);
-								if (f < ix)
+								if (f < mindist)
 								{
 									idx = x;
-									ix = f;
+									mindist = f;
 								}
 							}
 
@@ -1211,8 +1211,8 @@ public class GameRuns : GameBasic
 		if (count >= st.maxno && kind != 18)
 			return null;
 
-		float[] gax = { -100f, -100f, 1050f, 1050f, -100f, 1050f };
-		float[] warx = { -220f, -550f, -220f, -550f, -380f, -380f };
+		float[] appearx = { -100f, -100f, 1050f, 1050f, -100f, 1050f };
+		float[] appeary = { -220f, -550f, -220f, -550f, -380f, -380f };
 		string path = string.Format("prefabs/m{0:00}", kind);
 		GameObject obj = find_charobj(path);
 		if (obj != null)
@@ -1240,7 +1240,7 @@ public class GameRuns : GameBasic
 			else
 			{
 				GMob g = obj.GetComponent<GMob>();
-				g.create_enemy(kind, m_enemycount++, gax[appearcount], warx[appearcount], m_regen.hardness);
+				g.create_enemy(kind, m_enemycount++, appearx[appearcount], appeary[appearcount], m_regen.hardness);
 			}
 
 			if (m_enemycount >= 20000)
@@ -1598,8 +1598,8 @@ public class GameRuns : GameBasic
 						}
 					}
 
-					aItem code = ls[UnityEngine.Random.Range(0, ls.Count)];
-					define._inven[pick] = ItemSlot.create(code.idx);
+					aItem item = ls[UnityEngine.Random.Range(0, ls.Count)];
+					define._inven[pick] = ItemSlot.create(item.idx);
 					if (m_regen.bossidnr >= 23 && m_regen.bossidnr <= 26)
 					{
 						GameLobby.set_magicupgrade(define._inven[pick], 1);
@@ -1617,7 +1617,7 @@ public class GameRuns : GameBasic
 						GameLobby.set_magicupgrade(define._inven[pick], 3);
 					}
 					m_havebooty = type > 0 ? 3 : 4;
-					m_bootyitem[type > 0 ? 0 : 1].spriteName = code.image;
+					m_bootyitem[type > 0 ? 0 : 1].spriteName = item.image;
 					ls = null;
 				}
 			}
