@@ -181,7 +181,7 @@ public class GameRuns : GameBasic
 
 		for (int j = 0; j < define._players.Count; j++)
 		{
-			bool isDead = false;
+			bool isCached = false;
 			if (define.Instance.m_players[j] == null)
 			{
 				define.Instance.m_players[j] = Instantiate(Resources.Load(string.Format("prefabs/army{0:00}", define._players[j]))) as GameObject;
@@ -189,14 +189,14 @@ public class GameRuns : GameBasic
 			}
 			else
 			{
-				isDead = true;
+				isCached = true;
 			}
 
 			define.Instance.m_players[j].SetActive(true);
 			define.Instance.setPosition(define.Instance.m_players[j].transform, pos[j].x - 600f, pos[j].y, pos[j].z);
 			define.Instance.setScale(define.Instance.m_players[j].transform, -1, 1, 1);
 			GPlayer st = define.Instance.m_players[j].GetComponent<GPlayer>();
-			st.m_disable_changeequip = isDead;
+			st.m_disable_changeequip = isCached;
 			st.create_army(j, pos[j]);
 			st.initialize();
 			if (st.find_passiveskill((int)PassiveSkill.ChivalryCount))
@@ -513,8 +513,8 @@ public class GameRuns : GameBasic
 			}
 			else if (m_havebooty >= 3)
 			{
-				m_bootyitem[0].gameObject.SetActive(m_havebooty == 3 ? true : false);
-				m_bootyitem[1].gameObject.SetActive(m_havebooty != 3 ? true : false);
+				m_bootyitem[0].gameObject.SetActive(m_havebooty == 3);
+				m_bootyitem[1].gameObject.SetActive(m_havebooty != 3);
 			}
 			play_wave((int)Sound.Victory);
 		}
@@ -543,8 +543,8 @@ public class GameRuns : GameBasic
 		m_timer_gameclear = 0f;
 		m_dragfocus.gameObject.SetActive(false);
 		m_lineRenderer.SetWidth(0f, 0f);
-		m_takecoin = (int)Mathf.RoundToInt(m_regen.awardcoin * GClient.m_goldbuff);
-		m_takecatnip = (int)Mathf.RoundToInt(m_regen.awardcatnip * GClient.m_catnipbuff);
+		m_takecoin = Mathf.RoundToInt(m_regen.awardcoin * GClient.m_goldbuff);
+		m_takecatnip = Mathf.RoundToInt(m_regen.awardcatnip * GClient.m_catnipbuff);
 		Instantiate(Resources.Load("prefabs/gameclear"));
 		if (define.get_waveclear((30 * m_worldno) + m_waveno) == 0)
 		{
@@ -943,8 +943,7 @@ public class GameRuns : GameBasic
 			}
 			else
 			{
-				float val = Mathf.Lerp(0f, 1f, m_timer_notic);
-				m_strNotic[1].alpha = m_strNotic[0].alpha = val;
+				m_strNotic[1].alpha = m_strNotic[0].alpha = Mathf.Lerp(0f, 1f, m_timer_notic);
 			}
 		}
 
@@ -968,7 +967,7 @@ public class GameRuns : GameBasic
 		for (int i = 0; i < 2; i++)
 		{
 			GameObject[] orgs = i == 0 ? GClient.m_mobs : GClient.m_armies;
-			GameObject[] lasts = i == 0 ? GClient.m_armies : GClient.m_mobs;
+			GameObject[] attackers = i == 0 ? GClient.m_armies : GClient.m_mobs;
 
 			for (int x = 0; x < 10; x++)
 			{
@@ -979,9 +978,9 @@ public class GameRuns : GameBasic
 			{
 				int cnt = 0;
 
-				foreach (GameObject last in lasts)
+				foreach (GameObject attacker in attackers)
 				{
-					GClient cl = last.GetComponent<GClient>();
+					GClient cl = attacker.GetComponent<GClient>();
 					if (cl.m_target == org)
 					{
 						m_selection[cnt++] = cl;
@@ -1004,15 +1003,15 @@ public class GameRuns : GameBasic
 						for (int j = 0; j < cnt; j++)
 						{
 							int idx = -1;
-							float ix = 10000f;
+							float mindist = 10000f;
 							Vector3 cur = m_selection[j].transform.position;
 							for (int x = 0; x < pos.Count; x++)
 							{
 								float f = define.Instance.get_distance(cur.x, cur.y, org.transform.position.x + pos[x].x, org.transform.position.y + pos[x].y);
-								if (f < ix)
+								if (f < mindist)
 								{
 									idx = x;
-									ix = f;
+									mindist = f;
 								}
 							}
 
@@ -1212,22 +1211,21 @@ public class GameRuns : GameBasic
 		if (count >= st.maxno && kind != 18)
 			return null;
 
-		float[] gax = { -100f, -100f, 1050f, 1050f, -100f, 1050f };
-		float[] warx = { -220f, -550f, -220f, -550f, -380f, -380f };
+		float[] appearx = { -100f, -100f, 1050f, 1050f, -100f, 1050f };
+		float[] appeary = { -220f, -550f, -220f, -550f, -380f, -380f };
 		string path = string.Format("prefabs/m{0:00}", kind);
 		GameObject obj = find_charobj(path);
 		if (obj != null)
 		{
-			int getcount;
+			int appearcount;
 			if (sametime == true)
 			{
-				getcount = m_appearcount++;
+				appearcount = m_appearcount++;
 			}
 			else
 			{
-				getcount = UnityEngine.Random.Range(0, 6);
+				appearcount = UnityEngine.Random.Range(0, 6);
 			}
-			int appearcount = getcount;
 			
 			if (m_appearcount > 5)
 			{
@@ -1242,7 +1240,7 @@ public class GameRuns : GameBasic
 			else
 			{
 				GMob g = obj.GetComponent<GMob>();
-				g.create_enemy(kind, m_enemycount++, gax[appearcount], warx[appearcount], m_regen.hardness);
+				g.create_enemy(kind, m_enemycount++, appearx[appearcount], appeary[appearcount], m_regen.hardness);
 			}
 
 			if (m_enemycount >= 20000)
@@ -1343,7 +1341,7 @@ public class GameRuns : GameBasic
 						m_butActiveSkill[j].gameObject.SetActive(true);
 						define.Instance.set_image_NGUIImageButton(m_butActiveSkill[j], plr.m_activeskill[j].image, plr.m_activeskill[j].image);
 						define.Instance.set_image_NGUISlider(m_slidActiveskill[j], plr.m_activeskill[j].image, "skillblock");
-						m_slidActiveskill[j].gameObject.SetActive(plr.m_timer_skill[j] >= plr.m_activeskill[j].cooltime ? false : true);
+						m_slidActiveskill[j].gameObject.SetActive(plr.m_timer_skill[j] < plr.m_activeskill[j].cooltime);
 					}
 					else
 					{
@@ -1533,15 +1531,14 @@ public class GameRuns : GameBasic
 		if (GameLobby._Eventtype > 0 && GameLobby._Reward != null)
 		{
 			aItem it = ItemData.arrays[GameLobby._Reward.idx - 1];
-			int getsnd;
+			int type;
 			if (it.kind <= (int)ItemData.Kind.SealArmor)
-				getsnd = 1;
+				type = 1;
 			else
-				getsnd = 0;
-			int snd = getsnd;
+				type = 0;
 			define._inven[pick].copy(GameLobby._Reward);
-			m_havebooty = snd > 0 ? 3 : 4;
-			m_bootyitem[snd > 0 ? 0 : 1].spriteName = it.image;
+			m_havebooty = type > 0 ? 3 : 4;
+			m_bootyitem[type > 0 ? 0 : 1].spriteName = it.image;
 			return true;
 		}
 		else
@@ -1565,7 +1562,7 @@ public class GameRuns : GameBasic
 							ls.Add(i + 121);
 						}
 					}
-					aItem it = ItemData.arrays[(int)(ls[UnityEngine.Random.Range(0, ls.Count)]) - 1];
+					aItem it = ItemData.arrays[ls[UnityEngine.Random.Range(0, ls.Count)] - 1];
 					define._inven[pick] = ItemSlot.create(it.idx);
 					ls = null;
 
@@ -1601,8 +1598,8 @@ public class GameRuns : GameBasic
 						}
 					}
 
-					aItem code = ls[UnityEngine.Random.Range(0, ls.Count)];
-					define._inven[pick] = ItemSlot.create(code.idx);
+					aItem item = ls[UnityEngine.Random.Range(0, ls.Count)];
+					define._inven[pick] = ItemSlot.create(item.idx);
 					if (m_regen.bossidnr >= 23 && m_regen.bossidnr <= 26)
 					{
 						GameLobby.set_magicupgrade(define._inven[pick], 1);
@@ -1620,7 +1617,7 @@ public class GameRuns : GameBasic
 						GameLobby.set_magicupgrade(define._inven[pick], 3);
 					}
 					m_havebooty = type > 0 ? 3 : 4;
-					m_bootyitem[type > 0 ? 0 : 1].spriteName = code.image;
+					m_bootyitem[type > 0 ? 0 : 1].spriteName = item.image;
 					ls = null;
 				}
 			}
