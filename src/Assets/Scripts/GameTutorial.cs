@@ -315,17 +315,17 @@ public class GameTutorial : GameBasic
         
         int idx = plr.m_activeskill[indexskill].idx;
 		
-		if(idx == 12)
+		if(idx == (int)ActionSkill.WhiteFlash)
 		{
 			m_timer_whiteflash = 1.5f;
-            m_flashtype = 0;
+            m_flashtype = (int)WhiteFlash.FlashType.IceAge;
 		}
-		else if(idx == 18)
+		else if(idx == (int)ActionSkill.BlueFlash)
 		{
 			m_timer_whiteflash = 1.1f;
-            m_flashtype = 1;
+            m_flashtype = (int)WhiteFlash.FlashType.BlueSky;
 		}
-		else if(idx == 25)
+		else if(idx == (int)ActionSkill.MoveJump)
 		{
             GClient taget = plr.m_target.GetComponent<GClient>();
 			plr.create_skillevent(GTimeEvent.EType.JumpBegin, 0.9f, new Color(1, 1, 1, 1), 0, taget.m_idnr);
@@ -368,7 +368,17 @@ public class GameTutorial : GameBasic
                 int type = 0;
                 if (m_startskillidx > 0)
                 {
-                    int[] checkskill = new int[] { 2, 7, 9, 19, 21, 25, 27, 34 };
+                    int[] checkskill = new int[]
+                    {
+                        (int)ActionSkill.SelfRangeAttackDie,
+                        (int)ActionSkill.SelfRangeAttack,
+                        (int)ActionSkill.CanPrisonSelfRangeAttack,
+                        (int)ActionSkill.GoodBadStatus,
+                        (int)ActionSkill.SelfRangeHeal,
+                        (int)ActionSkill.MoveJump,
+                        (int)ActionSkill.GoodBadStatusRangeHealDel,
+                        (int)ActionSkill.SelfRangeAttackDel,
+                    };
                     for (int i = 0; i < checkskill.Length; i++)
                     {
                         if (checkskill[i] == m_startskillidx)
@@ -934,7 +944,7 @@ public class GameTutorial : GameBasic
                 define.Instance.setPosition(m_herofocus.transform, pos.x, pos.y, pos.z + 0.3f);
                 m_herofocus.SetActive(true);
                 
-                play_wave(26);
+                play_wave((int)Sound.Select);
                 
                 GPlayer player = GPlayer.m_selecthero.GetComponent<GPlayer>();
                 if(player.m_activeskill[0].Lv > 0 && m_step_explaian >= 15 && player.m_kind == 1)
@@ -1040,7 +1050,7 @@ public class GameTutorial : GameBasic
 			GPlayer plr = GPlayer.m_selecthero.GetComponent<GPlayer>();
             if (plr.m_changestate < GClient.State.Died)
             {
-                play_wave(2);
+                play_wave((int)Sound.TouchEnd);
 
                 GameObject targetsel = check_touch_actor(plr.m_atype == 1 ? "Army" : "Mob");
                 if (targetsel != null)
@@ -1056,7 +1066,7 @@ public class GameTutorial : GameBasic
                     plr.m_target_backup = plr.m_target == null ? -1 : plr.m_target.GetComponent<GClient>().m_idnr;
                     plr.set_targetcancel(null);
                     plr.m_haveto_skill = 0;
-                    if (plr.find_passiveskill(82))
+                    if (plr.find_passiveskill((int)PassiveSkill.Warp))
                     {
                         plr.set_warp(m_dragfocus.transform.position);
                     }
@@ -1097,7 +1107,7 @@ public class GameTutorial : GameBasic
 		}
 		int skillidx = selecthero.m_activeskill[idx].idx;
         
-        play_wave(2);
+        play_wave((int)Sound.TouchEnd);
         
         m_handfocus.SetActive(false);
         m_handskill.SetActive(false);
@@ -1116,14 +1126,14 @@ public class GameTutorial : GameBasic
 		m_slidActiveskill.gameObject.SetActive(true);
 		set_landscape_color(0.5f, 0.5f, 0.5f);
         set_camera_shake(0);
-        play_wave(1);
+        play_wave((int)Sound.PredictSkill);
 		GameRuns.create_body_effect(GPlayer.m_selecthero, "prefabs/skillready", 0.0f, 40.0f, -1.0f);
         set_actors_animpause(true);
     }
 
     void onClickExplain()
     {
-        play_wave(2);
+        play_wave((int)Sound.TouchEnd);
         
         if(m_state == TutorialState.Explain)
         {
