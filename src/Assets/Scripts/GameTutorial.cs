@@ -844,13 +844,12 @@ public class GameTutorial : GameBasic
         if(go != null)
         {
             int index = sametime ? m_appearcount ++ : UnityEngine.Random.Range(0, 3);
-            int perfect = index;
             if(m_appearcount > 5)
             {
                 m_appearcount = 0;
             }
             GMob mob = go.GetComponent<GMob>();
-            mob.create_enemy(kind, GameRuns.m_enemycount ++, posx[perfect], posy[perfect], 1.0f);
+            mob.create_enemy(kind, GameRuns.m_enemycount ++, posx[index], posy[index], 1.0f);
 
             if (GameRuns.m_enemycount >= 20000)
                 GameRuns.m_enemycount = 11;
