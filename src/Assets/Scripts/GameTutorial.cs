@@ -952,7 +952,7 @@ public class GameTutorial : GameBasic
                     m_butActiveSkill.gameObject.SetActive(true);
                     define.Instance.set_image_NGUIImageButton(m_butActiveSkill, player.m_activeskill[0].image, player.m_activeskill[0].image);
                     define.Instance.set_image_NGUISlider(m_slidActiveskill, player.m_activeskill[0].image, "skillblock");
-                    m_slidActiveskill.gameObject.SetActive(player.m_timer_skill[0] >= player.m_activeskill[0].cooltime ? false : true);
+                    m_slidActiveskill.gameObject.SetActive(player.m_timer_skill[0] < player.m_activeskill[0].cooltime);
                 }
                 else
                 {
