@@ -451,20 +451,20 @@ public class GameTutorial : GameBasic
         List<Vector2> posadjust = new List<Vector2>();
 		for(int k = 0; k < 2; k++)
 		{
-            GameObject[] armys = (k == 0 ? GClient.m_mobs : GClient.m_armies);
-            GameObject[] mobs = (k == 0 ? GClient.m_armies : GClient.m_mobs);
+            GameObject[] targets = (k == 0 ? GClient.m_mobs : GClient.m_armies);
+            GameObject[] attackers = (k == 0 ? GClient.m_armies : GClient.m_mobs);
             
 		    for(int m = 0; m < 10; m++) m_selection[m] = null;
             
-			foreach(GameObject army in armys)
+			foreach(GameObject target in targets)
 			{
 				int selectcount = 0;
-				foreach(GameObject mob in mobs)
+				foreach(GameObject attacker in attackers)
 				{
-					GClient mobclient = mob.GetComponent<GClient>();
-					if(mobclient.m_target == army)
+					GClient client = attacker.GetComponent<GClient>();
+					if(client.m_target == target)
 					{
-						m_selection[selectcount++] = mobclient;
+						m_selection[selectcount++] = client;
 					}
 				}
 				
@@ -486,11 +486,11 @@ public class GameTutorial : GameBasic
                         {
                             int index = -1;
                             float resultdistance = 10000;
-                            Vector3 mobpos = m_selection[i].transform.position;
+                            Vector3 attackerpos = m_selection[i].transform.position;
                             
                             for(int m = 0; m < posadjust.Count; m++)
                             {
-                                float distance = define.Instance.get_distance(mobpos.x, mobpos.y, army.transform.position.x + posadjust[m].x, army.transform.position.y + posadjust[m].y);
+                                float distance = define.Instance.get_distance(attackerpos.x, attackerpos.y, target.transform.position.x + posadjust[m].x, target.transform.position.y + posadjust[m].y);
                                 if (distance < resultdistance)
                                 {
                                     index = m;
@@ -500,7 +500,7 @@ public class GameTutorial : GameBasic
 
                             if (index > -1)
                             {
-                                m_selection[i].set_attposition(army.transform.position.x + posadjust[index].x, army.transform.position.y + posadjust[index].y);
+                                m_selection[i].set_attposition(target.transform.position.x + posadjust[index].x, target.transform.position.y + posadjust[index].y);
                                 m_selection[i] = null;
                                 posadjust.RemoveAt(index);
                             }
