@@ -535,11 +535,11 @@ public class GameTutorial : GameBasic
         define.Instance.set_active_collider(m_panels[1].gameObject, true);
         m_strExplaian.Text = define.Instance.get_string(595 + m_step_explaian);
         
-        foreach (GameObject selecthero in GClient.m_armies)
+        foreach (GameObject hero in GClient.m_armies)
         {
-            if (selecthero == GPlayer.m_selecthero)
+            if (hero == GPlayer.m_selecthero)
             {
-                set_die_hero(selecthero);
+                set_die_hero(hero);
             }
         }
     }
