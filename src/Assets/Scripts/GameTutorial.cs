@@ -315,17 +315,17 @@ public class GameTutorial : GameBasic
         
         int idx = plr.m_activeskill[indexskill].idx;
 		
-		if(idx == 12)
+		if(idx == (int)ActionSkill.WhiteFlash)
 		{
 			m_timer_whiteflash = 1.5f;
-            m_flashtype = 0;
+            m_flashtype = (int)WhiteFlash.FlashType.IceAge;
 		}
-		else if(idx == 18)
+		else if(idx == (int)ActionSkill.BlueFlash)
 		{
 			m_timer_whiteflash = 1.1f;
-            m_flashtype = 1;
+            m_flashtype = (int)WhiteFlash.FlashType.BlueSky;
 		}
-		else if(idx == 25)
+		else if(idx == (int)ActionSkill.MoveJump)
 		{
             GClient taget = plr.m_target.GetComponent<GClient>();
 			plr.create_skillevent(GTimeEvent.EType.JumpBegin, 0.9f, new Color(1, 1, 1, 1), 0, taget.m_idnr);
@@ -368,7 +368,17 @@ public class GameTutorial : GameBasic
                 int type = 0;
                 if (m_startskillidx > 0)
                 {
-                    int[] checkskill = new int[] { 2, 7, 9, 19, 21, 25, 27, 34 };
+                    int[] checkskill = new int[]
+                    {
+                        (int)ActionSkill.SelfRangeAttackDie,
+                        (int)ActionSkill.SelfRangeAttack,
+                        (int)ActionSkill.CanPrisonSelfRangeAttack,
+                        (int)ActionSkill.GoodBadStatus,
+                        (int)ActionSkill.SelfRangeHeal,
+                        (int)ActionSkill.MoveJump,
+                        (int)ActionSkill.GoodBadStatusRangeHealDel,
+                        (int)ActionSkill.SelfRangeAttackDel,
+                    };
                     for (int i = 0; i < checkskill.Length; i++)
                     {
                         if (checkskill[i] == m_startskillidx)
@@ -441,20 +451,20 @@ public class GameTutorial : GameBasic
         List<Vector2> posadjust = new List<Vector2>();
 		for(int k = 0; k < 2; k++)
 		{
-            GameObject[] armys = (k == 0 ? GClient.m_mobs : GClient.m_armies);
-            GameObject[] mobs = (k == 0 ? GClient.m_armies : GClient.m_mobs);
+            GameObject[] targets = (k == 0 ? GClient.m_mobs : GClient.m_armies);
+            GameObject[] attackers = (k == 0 ? GClient.m_armies : GClient.m_mobs);
             
 		    for(int m = 0; m < 10; m++) m_selection[m] = null;
             
-			foreach(GameObject army in armys)
+			foreach(GameObject target in targets)
 			{
 				int selectcount = 0;
-				foreach(GameObject mob in mobs)
+				foreach(GameObject attacker in attackers)
 				{
-					GClient mobclient = mob.GetComponent<GClient>();
-					if(mobclient.m_target == army)
+					GClient client = attacker.GetComponent<GClient>();
+					if(client.m_target == target)
 					{
-						m_selection[selectcount++] = mobclient;
+						m_selection[selectcount++] = client;
 					}
 				}
 				
@@ -476,11 +486,11 @@ public class GameTutorial : GameBasic
                         {
                             int index = -1;
                             float resultdistance = 10000;
-                            Vector3 mobpos = m_selection[i].transform.position;
+                            Vector3 attackerpos = m_selection[i].transform.position;
                             
                             for(int m = 0; m < posadjust.Count; m++)
                             {
-                                float distance = define.Instance.get_distance(mobpos.x, mobpos.y, army.transform.position.x + posadjust[m].x, army.transform.position.y + posadjust[m].y);
+                                float distance = define.Instance.get_distance(attackerpos.x, attackerpos.y, target.transform.position.x + posadjust[m].x, target.transform.position.y + posadjust[m].y);
                                 if (distance < resultdistance)
                                 {
                                     index = m;
@@ -490,7 +500,7 @@ public class GameTutorial : GameBasic
 
                             if (index > -1)
                             {
-                                m_selection[i].set_attposition(army.transform.position.x + posadjust[index].x, army.transform.position.y + posadjust[index].y);
+                                m_selection[i].set_attposition(target.transform.position.x + posadjust[index].x, target.transform.position.y + posadjust[index].y);
                                 m_selection[i] = null;
                                 posadjust.RemoveAt(index);
                             }
@@ -525,11 +535,11 @@ public class GameTutorial : GameBasic
         define.Instance.set_active_collider(m_panels[1].gameObject, true);
         m_strExplaian.Text = define.Instance.get_string(595 + m_step_explaian);
         
-        foreach (GameObject selecthero in GClient.m_armies)
+        foreach (GameObject hero in GClient.m_armies)
         {
-            if (selecthero == GPlayer.m_selecthero)
+            if (hero == GPlayer.m_selecthero)
             {
-                set_die_hero(selecthero);
+                set_die_hero(hero);
             }
         }
     }
@@ -834,13 +844,12 @@ public class GameTutorial : GameBasic
         if(go != null)
         {
             int index = sametime ? m_appearcount ++ : UnityEngine.Random.Range(0, 3);
-            int perfect = index;
             if(m_appearcount > 5)
             {
                 m_appearcount = 0;
             }
             GMob mob = go.GetComponent<GMob>();
-            mob.create_enemy(kind, GameRuns.m_enemycount ++, posx[perfect], posy[perfect], 1.0f);
+            mob.create_enemy(kind, GameRuns.m_enemycount ++, posx[index], posy[index], 1.0f);
 
             if (GameRuns.m_enemycount >= 20000)
                 GameRuns.m_enemycount = 11;
@@ -934,7 +943,7 @@ public class GameTutorial : GameBasic
                 define.Instance.setPosition(m_herofocus.transform, pos.x, pos.y, pos.z + 0.3f);
                 m_herofocus.SetActive(true);
                 
-                play_wave(26);
+                play_wave((int)Sound.Select);
                 
                 GPlayer player = GPlayer.m_selecthero.GetComponent<GPlayer>();
                 if(player.m_activeskill[0].Lv > 0 && m_step_explaian >= 15 && player.m_kind == 1)
@@ -943,7 +952,7 @@ public class GameTutorial : GameBasic
                     m_butActiveSkill.gameObject.SetActive(true);
                     define.Instance.set_image_NGUIImageButton(m_butActiveSkill, player.m_activeskill[0].image, player.m_activeskill[0].image);
                     define.Instance.set_image_NGUISlider(m_slidActiveskill, player.m_activeskill[0].image, "skillblock");
-                    m_slidActiveskill.gameObject.SetActive(player.m_timer_skill[0] >= player.m_activeskill[0].cooltime ? false : true);
+                    m_slidActiveskill.gameObject.SetActive(player.m_timer_skill[0] < player.m_activeskill[0].cooltime);
                 }
                 else
                 {
@@ -1040,7 +1049,7 @@ public class GameTutorial : GameBasic
 			GPlayer plr = GPlayer.m_selecthero.GetComponent<GPlayer>();
             if (plr.m_changestate < GClient.State.Died)
             {
-                play_wave(2);
+                play_wave((int)Sound.TouchEnd);
 
                 GameObject targetsel = check_touch_actor(plr.m_atype == 1 ? "Army" : "Mob");
                 if (targetsel != null)
@@ -1056,7 +1065,7 @@ public class GameTutorial : GameBasic
                     plr.m_target_backup = plr.m_target == null ? -1 : plr.m_target.GetComponent<GClient>().m_idnr;
                     plr.set_targetcancel(null);
                     plr.m_haveto_skill = 0;
-                    if (plr.find_passiveskill(82))
+                    if (plr.find_passiveskill((int)PassiveSkill.Warp))
                     {
                         plr.set_warp(m_dragfocus.transform.position);
                     }
@@ -1097,7 +1106,7 @@ public class GameTutorial : GameBasic
 		}
 		int skillidx = selecthero.m_activeskill[idx].idx;
         
-        play_wave(2);
+        play_wave((int)Sound.TouchEnd);
         
         m_handfocus.SetActive(false);
         m_handskill.SetActive(false);
@@ -1116,14 +1125,14 @@ public class GameTutorial : GameBasic
 		m_slidActiveskill.gameObject.SetActive(true);
 		set_landscape_color(0.5f, 0.5f, 0.5f);
         set_camera_shake(0);
-        play_wave(1);
+        play_wave((int)Sound.PredictSkill);
 		GameRuns.create_body_effect(GPlayer.m_selecthero, "prefabs/skillready", 0.0f, 40.0f, -1.0f);
         set_actors_animpause(true);
     }
 
     void onClickExplain()
     {
-        play_wave(2);
+        play_wave((int)Sound.TouchEnd);
         
         if(m_state == TutorialState.Explain)
         {
