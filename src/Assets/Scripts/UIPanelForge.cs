@@ -435,16 +435,16 @@ public class UIPanelForge : MonoBehaviour {
 	// Event
 	//////////////////////////////////////////////////////////////////////////
 	void onClickSlotEquip(int index) {
-		item black = define._playeritem[define._players[m_selectplayer] * 4 + index];
-		if (black.idx == 0)
+		item slot = define._playeritem[define._players[m_selectplayer] * 4 + index];
+		if (slot.idx == 0)
 			return;
 
-		aItem arr = ItemData.arrays[black.idx - 1];
-		m_itemdrag.copy(black);
+		aItem arr = ItemData.arrays[slot.idx - 1];
+		m_itemdrag.copy(slot);
 		m_lobby.m_dragitem.atlas = m_lobby.m_equipicon[(arr.kind <= 6 || arr.kind == 13) ? 0 : 1].atlas;
 		m_lobby.m_dragitem.spriteName = arr.image;
 		m_lobby.m_dragitem.gameObject.SetActive(true);
-		black.empty();
+		slot.empty();
 	}
 
 	void onClickSlotEquipOntouch(GameObject go) {
@@ -464,17 +464,17 @@ public class UIPanelForge : MonoBehaviour {
 	}
 
 	void onClickSlotInven(int index) {
-		item white = define._inven[index];
-		if (white.idx == 0)
+		item slot = define._inven[index];
+		if (slot.idx == 0)
 			return;
 
-		aItem arr = ItemData.arrays[white.idx - 1];
-		m_itemdrag.copy(white);
+		aItem arr = ItemData.arrays[slot.idx - 1];
+		m_itemdrag.copy(slot);
 		m_itemdrag.idx += 1000;
 		m_lobby.m_dragitem.atlas = m_lobby.m_equipicon[(arr.kind <= 6 || arr.kind == 13) ? 0 : 1].atlas;
 		m_lobby.m_dragitem.spriteName = arr.image;
 		m_lobby.m_dragitem.gameObject.SetActive(true);
-		white.empty();
+		slot.empty();
 		UISprite sprite = m_butslot_smith_inven[index].GetComponentInChildren<UISprite>();
 		sprite.alpha = 0;
 	}
