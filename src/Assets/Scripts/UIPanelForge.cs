@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using item = ItemSlot;
-
 public class UIPanelForge : MonoBehaviour {
 	public UIImageButton[]	m_smith_players;
 	public UISprite[]		m_smith_itemstate;
@@ -256,7 +254,7 @@ public class UIPanelForge : MonoBehaviour {
 		return false;
 	}
 	
-	void set_smithitem_contents(item item, Vector3 pos, bool updateequip = true) {
+	void set_smithitem_contents(ItemSlot item, Vector3 pos, bool updateequip = true) {
 		if (item.idx < 1)
 			return;
 
@@ -337,7 +335,7 @@ public class UIPanelForge : MonoBehaviour {
 			bool putenable = m_lobby.check_equip_putenable(player, item.idx);
 			int itempoint = 0;
 			if (define._playeritem[player * 4 + arr.cls].idx > 0) {
-				item myitem = define._playeritem[player * 4 + arr.cls];
+				ItemSlot myitem = define._playeritem[player * 4 + arr.cls];
 				aItem myarr = ItemData.arrays[myitem.idx - 1];
 				itempoint = (myarr.def > 0) ? myarr.get_def(myitem.Lv) : myarr.get_atk(myitem.Lv);
 			}
@@ -435,7 +433,7 @@ public class UIPanelForge : MonoBehaviour {
 	// Event
 	//////////////////////////////////////////////////////////////////////////
 	void onClickSlotEquip(int index) {
-		item slot = define._playeritem[define._players[m_selectplayer] * 4 + index];
+		ItemSlot slot = define._playeritem[define._players[m_selectplayer] * 4 + index];
 		if (slot.idx == 0)
 			return;
 
@@ -464,7 +462,7 @@ public class UIPanelForge : MonoBehaviour {
 	}
 
 	void onClickSlotInven(int index) {
-		item slot = define._inven[index];
+		ItemSlot slot = define._inven[index];
 		if (slot.idx == 0)
 			return;
 
@@ -527,7 +525,7 @@ public class UIPanelForge : MonoBehaviour {
 		}
 	}
 	
-	void returnSmithFromMagicTicket(item slot) {
+	void returnSmithFromMagicTicket(ItemSlot slot) {
 		m_mode_magicticket = 0;
 		m_smith_herofocus.gameObject.SetActive(true);
 		Collider[] colliders = base.gameObject.GetComponentsInChildren<Collider>();
@@ -630,7 +628,7 @@ public class UIPanelForge : MonoBehaviour {
 			int mode = ((memo == 202) ? 0 : 1);
 			if (mode == 0) {
 				int index = define.Instance.GetIndexFromString(m_strMagicTicket, "butSlot_e");
-				item slot = define._playeritem[define._players[m_selectplayer] * 4 + index];
+				ItemSlot slot = define._playeritem[define._players[m_selectplayer] * 4 + index];
 				m_lobby.play_wave(6);
 				GameLobby.set_magicupgrade(slot, 2);
 				define._inven[sourceslot].empty();
