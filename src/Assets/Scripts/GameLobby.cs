@@ -443,7 +443,7 @@ public class GameLobby : GameBasic {
 		m_winfo.read_areainfo(widx);
 
 		for (int i=0; i<4; i++) {
-			define.Instance.set_active_collider(m_waveselect[i].gameObject, i == widx ? true : false);
+			define.Instance.set_active_collider(m_waveselect[i].gameObject, i == widx);
 		}
 
 		UIImageButton[] ns = m_waveselect[widx].GetComponentsInChildren<UIImageButton>();

@@ -305,11 +305,11 @@ public class UIPanelForge : MonoBehaviour {
 			m_smith_value[0].Text = "" + arr.chp;
 			m_smith_value[1].Text = "" + arr.get_mainpoint(item.Lv);
 
-			m_smith_value[0].gameObject.SetActive(arr.kind >= 12 ? false : true);
-			m_smith_value[1].gameObject.SetActive(arr.kind >= 12 ? false : true);
-			m_smith_valueicon[0].gameObject.SetActive(arr.kind >= 12 ? false : true);
-			m_smith_valueicon[1].gameObject.SetActive(arr.kind >= 12 ? false : true);
-			m_smith_itemcontents.gameObject.SetActive(arr.kind < 12 ? false : true);
+			m_smith_value[0].gameObject.SetActive(arr.kind < 12);
+			m_smith_value[1].gameObject.SetActive(arr.kind < 12);
+			m_smith_valueicon[0].gameObject.SetActive(arr.kind < 12);
+			m_smith_valueicon[1].gameObject.SetActive(arr.kind < 12);
+			m_smith_itemcontents.gameObject.SetActive(arr.kind >= 12);
 		}
 		if (arr.kind == 13) {
 			define.Instance.set_image_NGUIImageButton(m_smith_upgrade, "shop_use00", "shop_use01");
@@ -363,7 +363,7 @@ public class UIPanelForge : MonoBehaviour {
 
 		for (int a = 0; a < define._players.Count; ++a) {
 			if (define.Instance.m_players[a] != null) {
-				define.Instance.m_players[a].SetActive(a == m_selectplayer ? true: false);
+				define.Instance.m_players[a].SetActive(a == m_selectplayer);
 				define.Instance.m_players[a].transform.position = new Vector3(-186f, -173f, 10f);
 				define.Instance.m_players[a].transform.localScale = new Vector3(-1.2f, 1.2f, 1f);				
 			}
@@ -546,12 +546,12 @@ public class UIPanelForge : MonoBehaviour {
 		}
 		m_smith_herofocus.gameObject.SetActive(false);
 		for (int a = 0; a < 4; ++a) {
-			m_smith_equip_disable[a].gameObject.SetActive((a == 3) ? true : false);	
+			m_smith_equip_disable[a].gameObject.SetActive(a == 3);	
 		}
 		for (int a = 0; a < 16; ++a) {
 			if (define._inven[a].idx > 0) {
 				aItem arr = ItemData.arrays[define._inven[a].idx - 1];
-				m_smith_disable[a].gameObject.SetActive((arr.kind < 12) ? false : true);
+				m_smith_disable[a].gameObject.SetActive(arr.kind >= 12);
 			}
 		}
 		define.Instance.set_NGUIImageButton_Enable(m_smith_upgrade, false);
