@@ -99,7 +99,7 @@ public class UIPanelForge : MonoBehaviour {
 		RaycastHit hit;
 		Ray ray = m_lobby.m_uicamera.camera.ScreenPointToRay(pos);
 
-		for (int i = 0; i < 16; ++i) {
+		for (int i = 0; i < (int)ItemSlot.Type.Size; ++i) {
 			if (m_butslot_smith_inven[i].collider.Raycast(ray, out hit, 100000))
 				return 1000 + i;
 		}
@@ -403,7 +403,7 @@ public class UIPanelForge : MonoBehaviour {
 				sprite.alpha = 0;
 			}
 		}
-		for (int a = 0; a < 16; ++a) {
+		for (int a = 0; a < (int)ItemSlot.Type.Size; ++a) {
 			bool putenable = m_lobby.check_equip_putenable(define._players[m_selectplayer], define._inven[a].idx);
 			UISprite sprite = m_butslot_smith_inven[a].GetComponentInChildren<UISprite>();
 			if (define._inven[a].idx > 0) {
@@ -548,7 +548,7 @@ public class UIPanelForge : MonoBehaviour {
 		for (int a = 0; a < 4; ++a) {
 			m_smith_equip_disable[a].gameObject.SetActive(a == 3);	
 		}
-		for (int a = 0; a < 16; ++a) {
+		for (int a = 0; a < (int)ItemSlot.Type.Size; ++a) {
 			if (define._inven[a].idx > 0) {
 				aItem arr = ItemData.arrays[define._inven[a].idx - 1];
 				m_smith_disable[a].gameObject.SetActive(arr.kind >= 12);
