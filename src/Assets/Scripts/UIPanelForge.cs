@@ -423,9 +423,9 @@ public class UIPanelForge : MonoBehaviour {
 
 	void set_shoptext() {
 		int gold = Mathf.Clamp(define._coin, 0, GoldLimit);
-		int cat = Mathf.Clamp(define._catnip, 0, CatnipLimit);
+		int catnip = Mathf.Clamp(define._catnip, 0, CatnipLimit);
 		m_smith_gold[0].text = "" + gold;
-		m_smith_gold[1].text = "" + cat;
+		m_smith_gold[1].text = "" + catnip;
 		m_lobby.set_shoptext();
 	}
 
@@ -617,15 +617,15 @@ public class UIPanelForge : MonoBehaviour {
 	}
 
 	public void ResponseMessagebox(bool isYes) {
-		int memo = UIPanelMessagebox._attribut;
-		if (memo != 202 && memo != 203)
+		int attribut = UIPanelMessagebox._attribut;
+		if (attribut != 202 && attribut != 203)
 			return;
 		if (m_mode_magicticket != 1)
 			return;
 
 		if (isYes) {
 			int sourceslot = m_sourceslot;
-			int mode = ((memo == 202) ? 0 : 1);
+			int mode = ((attribut == 202) ? 0 : 1);
 			if (mode == 0) {
 				int index = define.Instance.GetIndexFromString(m_strMagicTicket, "butSlot_e");
 				ItemSlot slot = define._playeritem[define._players[m_selectplayer] * 4 + index];
