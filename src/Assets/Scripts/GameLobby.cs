@@ -229,9 +229,8 @@ public class GameLobby : GameBasic {
 			m_panels[2] = define.Instance.CreateUIPanel(m_cameras[0].transform, "panel/PanelEvent", Vector3.zero, Vector3.one);
 		}
 		define.Instance.set_active_collider(m_panels[2].gameObject, true);
-		UIPanelEvent fn = m_panels[2].GetComponent<UIPanelEvent>();
-        bool b = fn.initialize(widx, area);
-        return b;
+		UIPanelEvent panel = m_panels[2].GetComponent<UIPanelEvent>();
+        return panel.initialize(widx, area);
 	}
 
 	//***************************************** main button down callback function ***************************
