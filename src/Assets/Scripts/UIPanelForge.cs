@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using item = ItemSlot;
-
 public class UIPanelForge : MonoBehaviour {
 	public UIImageButton[]	m_smith_players;
 	public UISprite[]		m_smith_itemstate;
@@ -101,7 +99,7 @@ public class UIPanelForge : MonoBehaviour {
 		RaycastHit hit;
 		Ray ray = m_lobby.m_uicamera.camera.ScreenPointToRay(pos);
 
-		for (int i = 0; i < 16; ++i) {
+		for (int i = 0; i < (int)ItemSlot.Type.Size; ++i) {
 			if (m_butslot_smith_inven[i].collider.Raycast(ray, out hit, 100000))
 				return 1000 + i;
 		}
@@ -256,7 +254,7 @@ public class UIPanelForge : MonoBehaviour {
 		return false;
 	}
 	
-	void set_smithitem_contents(item item, Vector3 pos, bool updateequip = true) {
+	void set_smithitem_contents(ItemSlot item, Vector3 pos, bool updateequip = true) {
 		if (item.idx < 1)
 			return;
 
@@ -307,11 +305,11 @@ public class UIPanelForge : MonoBehaviour {
 			m_smith_value[0].Text = "" + arr.chp;
 			m_smith_value[1].Text = "" + arr.get_mainpoint(item.Lv);
 
-			m_smith_value[0].gameObject.SetActive(arr.kind >= 12 ? false : true);
-			m_smith_value[1].gameObject.SetActive(arr.kind >= 12 ? false : true);
-			m_smith_valueicon[0].gameObject.SetActive(arr.kind >= 12 ? false : true);
-			m_smith_valueicon[1].gameObject.SetActive(arr.kind >= 12 ? false : true);
-			m_smith_itemcontents.gameObject.SetActive(arr.kind < 12 ? false : true);
+			m_smith_value[0].gameObject.SetActive(arr.kind < 12);
+			m_smith_value[1].gameObject.SetActive(arr.kind < 12);
+			m_smith_valueicon[0].gameObject.SetActive(arr.kind < 12);
+			m_smith_valueicon[1].gameObject.SetActive(arr.kind < 12);
+			m_smith_itemcontents.gameObject.SetActive(arr.kind >= 12);
 		}
 		if (arr.kind == 13) {
 			define.Instance.set_image_NGUIImageButton(m_smith_upgrade, "shop_use00", "shop_use01");
@@ -337,7 +335,7 @@ public class UIPanelForge : MonoBehaviour {
 			bool putenable = m_lobby.check_equip_putenable(player, item.idx);
 			int itempoint = 0;
 			if (define._playeritem[player * 4 + arr.cls].idx > 0) {
-				item myitem = define._playeritem[player * 4 + arr.cls];
+				ItemSlot myitem = define._playeritem[player * 4 + arr.cls];
 				aItem myarr = ItemData.arrays[myitem.idx - 1];
 				itempoint = (myarr.def > 0) ? myarr.get_def(myitem.Lv) : myarr.get_atk(myitem.Lv);
 			}
@@ -365,7 +363,7 @@ public class UIPanelForge : MonoBehaviour {
 
 		for (int a = 0; a < define._players.Count; ++a) {
 			if (define.Instance.m_players[a] != null) {
-				define.Instance.m_players[a].SetActive(a == m_selectplayer ? true: false);
+				define.Instance.m_players[a].SetActive(a == m_selectplayer);
 				define.Instance.m_players[a].transform.position = new Vector3(-186f, -173f, 10f);
 				define.Instance.m_players[a].transform.localScale = new Vector3(-1.2f, 1.2f, 1f);				
 			}
@@ -405,7 +403,7 @@ public class UIPanelForge : MonoBehaviour {
 				sprite.alpha = 0;
 			}
 		}
-		for (int a = 0; a < 16; ++a) {
+		for (int a = 0; a < (int)ItemSlot.Type.Size; ++a) {
 			bool putenable = m_lobby.check_equip_putenable(define._players[m_selectplayer], define._inven[a].idx);
 			UISprite sprite = m_butslot_smith_inven[a].GetComponentInChildren<UISprite>();
 			if (define._inven[a].idx > 0) {
@@ -425,9 +423,9 @@ public class UIPanelForge : MonoBehaviour {
 
 	void set_shoptext() {
 		int gold = Mathf.Clamp(define._coin, 0, GoldLimit);
-		int cat = Mathf.Clamp(define._catnip, 0, CatnipLimit);
+		int catnip = Mathf.Clamp(define._catnip, 0, CatnipLimit);
 		m_smith_gold[0].text = "" + gold;
-		m_smith_gold[1].text = "" + cat;
+		m_smith_gold[1].text = "" + catnip;
 		m_lobby.set_shoptext();
 	}
 
@@ -435,16 +433,16 @@ public class UIPanelForge : MonoBehaviour {
 	// Event
 	//////////////////////////////////////////////////////////////////////////
 	void onClickSlotEquip(int index) {
-		item black = define._playeritem[define._players[m_selectplayer] * 4 + index];
-		if (black.idx == 0)
+		ItemSlot slot = define._playeritem[define._players[m_selectplayer] * 4 + index];
+		if (slot.idx == 0)
 			return;
 
-		aItem arr = ItemData.arrays[black.idx - 1];
-		m_itemdrag.copy(black);
+		aItem arr = ItemData.arrays[slot.idx - 1];
+		m_itemdrag.copy(slot);
 		m_lobby.m_dragitem.atlas = m_lobby.m_equipicon[(arr.kind <= 6 || arr.kind == 13) ? 0 : 1].atlas;
 		m_lobby.m_dragitem.spriteName = arr.image;
 		m_lobby.m_dragitem.gameObject.SetActive(true);
-		black.empty();
+		slot.empty();
 	}
 
 	void onClickSlotEquipOntouch(GameObject go) {
@@ -464,17 +462,17 @@ public class UIPanelForge : MonoBehaviour {
 	}
 
 	void onClickSlotInven(int index) {
-		item white = define._inven[index];
-		if (white.idx == 0)
+		ItemSlot slot = define._inven[index];
+		if (slot.idx == 0)
 			return;
 
-		aItem arr = ItemData.arrays[white.idx - 1];
-		m_itemdrag.copy(white);
+		aItem arr = ItemData.arrays[slot.idx - 1];
+		m_itemdrag.copy(slot);
 		m_itemdrag.idx += 1000;
 		m_lobby.m_dragitem.atlas = m_lobby.m_equipicon[(arr.kind <= 6 || arr.kind == 13) ? 0 : 1].atlas;
 		m_lobby.m_dragitem.spriteName = arr.image;
 		m_lobby.m_dragitem.gameObject.SetActive(true);
-		white.empty();
+		slot.empty();
 		UISprite sprite = m_butslot_smith_inven[index].GetComponentInChildren<UISprite>();
 		sprite.alpha = 0;
 	}
@@ -527,7 +525,7 @@ public class UIPanelForge : MonoBehaviour {
 		}
 	}
 	
-	void returnSmithFromMagicTicket(item slot) {
+	void returnSmithFromMagicTicket(ItemSlot slot) {
 		m_mode_magicticket = 0;
 		m_smith_herofocus.gameObject.SetActive(true);
 		Collider[] colliders = base.gameObject.GetComponentsInChildren<Collider>();
@@ -548,12 +546,12 @@ public class UIPanelForge : MonoBehaviour {
 		}
 		m_smith_herofocus.gameObject.SetActive(false);
 		for (int a = 0; a < 4; ++a) {
-			m_smith_equip_disable[a].gameObject.SetActive((a == 3) ? true : false);	
+			m_smith_equip_disable[a].gameObject.SetActive(a == 3);	
 		}
-		for (int a = 0; a < 16; ++a) {
+		for (int a = 0; a < (int)ItemSlot.Type.Size; ++a) {
 			if (define._inven[a].idx > 0) {
 				aItem arr = ItemData.arrays[define._inven[a].idx - 1];
-				m_smith_disable[a].gameObject.SetActive((arr.kind < 12) ? false : true);
+				m_smith_disable[a].gameObject.SetActive(arr.kind >= 12);
 			}
 		}
 		define.Instance.set_NGUIImageButton_Enable(m_smith_upgrade, false);
@@ -619,18 +617,18 @@ public class UIPanelForge : MonoBehaviour {
 	}
 
 	public void ResponseMessagebox(bool isYes) {
-		int memo = UIPanelMessagebox._attribut;
-		if (memo != 202 && memo != 203)
+		int attribut = UIPanelMessagebox._attribut;
+		if (attribut != 202 && attribut != 203)
 			return;
 		if (m_mode_magicticket != 1)
 			return;
 
 		if (isYes) {
 			int sourceslot = m_sourceslot;
-			int mode = ((memo == 202) ? 0 : 1);
+			int mode = ((attribut == 202) ? 0 : 1);
 			if (mode == 0) {
 				int index = define.Instance.GetIndexFromString(m_strMagicTicket, "butSlot_e");
-				item slot = define._playeritem[define._players[m_selectplayer] * 4 + index];
+				ItemSlot slot = define._playeritem[define._players[m_selectplayer] * 4 + index];
 				m_lobby.play_wave(6);
 				GameLobby.set_magicupgrade(slot, 2);
 				define._inven[sourceslot].empty();
