@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using SmoothMoves;
 
-public class GPlayer : global::GClient {
+public class GPlayer : GClient {
 
 	public static bool m_uimode;
     public static GPlayer m_chivalry;
@@ -628,7 +628,7 @@ public class GPlayer : global::GClient {
 		
 		// Check defense
 		if((m_flag & EF_NONE_MOTION) == 0 ){
-			int minpoint = (int)(p / 5);
+			int minpoint = p / 5;
 			if(minpoint < 1) minpoint = 1;
 			p -= get_def ();
 			if(p < minpoint) p = minpoint;
@@ -940,7 +940,7 @@ public class GPlayer : global::GClient {
 		GClient tg = target.GetComponent<GClient>();
 		tg.set_healpoint (point);
 		
-		int gg = (int)m_aggle;
+		int gg = m_aggle;
 		if(m_state >= State.Skill0)
 			gg = (int)(m_aggle * 1.5f);
 		if(GClient.m_mobs.Length > 0){
@@ -1266,7 +1266,7 @@ public class GPlayer : global::GClient {
 			}
 			break;
 			case 12:{
-				int point = (int)(get_atk(m_activeskill[2]));
+				int point = get_atk(m_activeskill[2]);
 				foreach(GameObject obj in GClient.m_mobs){
 					GClient mob = obj.GetComponent<GClient>();
 					mob.set_damage(this, point);
@@ -1295,13 +1295,13 @@ public class GPlayer : global::GClient {
 				float radius = 120f;
 				
 				if(skidx == 15){
-					point = (int)(get_atk(m_activeskill[2]));
+					point = get_atk(m_activeskill[2]);
 					m_runs.play_wave(15);
 					radius = 130f;
 					m_runs.set_camera_shake(0);
 				}
 				else if(skidx == 29){
-					point = (int)(get_atk(m_activeskill[1]));
+					point = get_atk(m_activeskill[1]);
 					m_runs.play_wave(11);
 					radius = 180f;
 				}
@@ -1354,7 +1354,7 @@ public class GPlayer : global::GClient {
 			}
 			break;
 			case 18:{
-				int point = (int)(get_atk(m_activeskill[2]));
+				int point = get_atk(m_activeskill[2]);
 				foreach(GameObject obj in GClient.m_mobs){
 					GClient mc = obj.GetComponent<GClient>();
 					mc.set_damage(this, point);
@@ -1378,7 +1378,7 @@ public class GPlayer : global::GClient {
 			}
 			break;
 			case 21:{
-				int point = (int)(get_atk(m_activeskill[2]));
+				int point = get_atk(m_activeskill[2]);
 				foreach(GameObject obj in GClient.m_mobs){
 					GClient mc = obj.GetComponent<GClient>();
 					if(is_frontage(obj, 130f)){
@@ -1440,7 +1440,7 @@ public class GPlayer : global::GClient {
 				if(m_target != null && is_frontage(m_target, 120.0f)){
 					m_runs.play_wave(23);
 					
-					int point = (int)(get_atk(m_activeskill[0]));
+					int point = get_atk(m_activeskill[0]);
 					
 					GClient target = m_target.GetComponent<GClient>();
 					target.set_damage(this, point);
@@ -1477,7 +1477,7 @@ public class GPlayer : global::GClient {
                     GameObject found1 = find_front_enemy();
                     if (found1 != null)
                     {
-                        int point = (int)(get_atk(m_activeskill[2])) / 5;
+                        int point = get_atk(m_activeskill[2]) / 5;
                         GClient monster = found1.GetComponent<GClient>();
                         monster.set_damage(this, point);
                         monster.set_anim_speed("idle", 1f);
@@ -1556,7 +1556,7 @@ public class GPlayer : global::GClient {
 				m_runs.play_wave(15);
 				m_runs.set_camera_shake(0);
 
-				int point1 = (int)(get_atk(m_activeskill[2]));
+				int point1 = get_atk(m_activeskill[2]);
 				foreach(GameObject obj in GClient.m_mobs){
 					float dist = define.Instance.get_distance(gameObject, obj);
 					if(dist < 150f){
@@ -1575,7 +1575,7 @@ public class GPlayer : global::GClient {
 		switch(m_skillindex){
 			case 31:
 				if(m_target != null){
-					int point = (int)(get_atk(m_activeskill[0]));
+					int point = get_atk(m_activeskill[0]);
 					GClient tg = m_target.GetComponent<GClient>();
 					tg.set_damage(this, point);
 					tg.addFlag(EF_BLOW);
@@ -1584,7 +1584,7 @@ public class GPlayer : global::GClient {
 			break;
 			case 32:
 				if(m_target != null){
-					int point = (int)(get_atk(m_activeskill[1]));
+					int point = get_atk(m_activeskill[1]);
 					foreach(GameObject obj in GClient.m_mobs){
 						float dist = define.Instance.get_distance(m_target, obj);
 						if(dist < 110f){
@@ -1600,7 +1600,7 @@ public class GPlayer : global::GClient {
 				}
 			break;
 			case 33:{
-				int point = (int)(get_atk(m_activeskill[2]));
+				int point = get_atk(m_activeskill[2]);
 				foreach(GameObject obj in GClient.m_mobs){
 					GClient mc = obj.GetComponent<GClient>();
 					mc.addFlag(EF_BLOW);
