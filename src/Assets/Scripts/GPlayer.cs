@@ -41,7 +41,7 @@ public class GPlayer : GClient {
             m_clr.a = 1f;
 			m_anim.SetMeshColor(m_clr);
 
-            if (find_passiveskill(82)) {
+            if (find_passiveskill((int)PassiveSkill.Warp)) {
                 m_warpgauge = Instantiate(Resources.Load("prefabs/warpgauge")) as GameObject;
                 m_warpgauge.gameObject.SetActive(false);
 
@@ -496,7 +496,7 @@ public class GPlayer : GClient {
 
 	// Update is called once per frame
 	void Update () {
-		if (((int) GameRuns.m_state) > 1 || m_uimode || Time.deltaTime == 0f || (m_shadow == null))
+		if (GameRuns.m_state > GameRuns.GameState.Run || m_uimode || Time.deltaTime == 0f || (m_shadow == null))
 			return;
 		
 		update_pushing ();
