@@ -258,7 +258,6 @@ public class GPlayer : GClient {
 		for (int i = 0; i < 11; i++) {
 			aSkill sk = SkillData.arrays [at.skill [i]-1];
 			if (sk.kind == 0) {
-				m_activeskill[j2] = null;
 				m_activeskill [j2] = new aSkill ();
 				m_activeskill [j2].copy (sk);
 				m_activeskill [j2].Lv = define.get_skillLv (kind * 11 + i);
@@ -446,9 +445,9 @@ public class GPlayer : GClient {
 		}
 
         if (lasttimer < 1f && m_timer_recovery >= 1f && find_passiveskill(80)) {
-            bool value = (m_chp < (int)(m_mhp * 0.3f)) ? true : false;
+            bool lowhp = m_chp < (int)(m_mhp * 0.3f);
             GTimeEvent evt = find_skillevent(GTimeEvent.EType.PotenPower);
-            if (value && evt == null) {
+            if (lowhp && evt == null) {
                 float skval = 0.3f;
                 create_skillevent(GTimeEvent.EType.PotenPower, 10000f, new Color(1f, 0.6f, 0f, 1), skval, 0);
 
@@ -456,7 +455,7 @@ public class GPlayer : GClient {
                 set_anim_speed("attack1", m_anim["attack1"].speed + skval);
                 set_anim_speed("move", m_anim["move"].speed + skval);
             }
-            else if (!value && evt != null) {
+            else if (!lowhp && evt != null) {
                 evt.time = 0.01f;
             }
         }
@@ -504,7 +503,7 @@ public class GPlayer : GClient {
 		Vector3 pos = transform.position;
 		Vector3 scale = transform.localScale;
 
-		if(m_timer_blow > 0f && m_timer_blow > 0f) {
+		if(m_timer_blow > 0f) {
 			m_timer_blow -= Time.deltaTime;
 
 			if(m_timer_blow <= 0f) m_timer_blow = 0f;
