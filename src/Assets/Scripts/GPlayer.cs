@@ -164,7 +164,7 @@ public class GPlayer : GClient {
 			m_anim.RestoreTextures();
 
 		float atspeed = 1f;
-		float youtubeffect = 0f;
+		float skillbonus = 0f;
 		float chpbuff = 1f;
 		float atkbuff = 1f;
 		float defbuff = 1f;
@@ -218,7 +218,7 @@ public class GPlayer : GClient {
 						else if(item.optype[j] == 5)// 이동속도 %
 							mvsbuff += item.opvalue[j] * 0.01f;
 						else if(item.optype[j] == 6)//  스킬 보너스 %
-							youtubeffect += item.opvalue[j] * 0.01f;
+							skillbonus += item.opvalue[j] * 0.01f;
 					}
 				}
 			}
@@ -268,8 +268,8 @@ public class GPlayer : GClient {
 				m_passiveskill[k++] = sk.idx;
 		}
 
-        if (find_passiveskill(81)) youtubeffect += 0.1f;
-        if (find_passiveskill(98)) youtubeffect += 0.15f;
+        if (find_passiveskill(81)) skillbonus += 0.1f;
+        if (find_passiveskill(98)) skillbonus += 0.15f;
         if (find_passiveskill(88)) {
             m_activeskill[0].cooltime -= m_activeskill[0].cooltime * 0.15f;
             m_timer_skill[0] = m_activeskill[0].cooltime;
@@ -292,9 +292,9 @@ public class GPlayer : GClient {
 		set_anim_speed("move", mvsbuff);
 		
 		//skill speed
-		if(youtubeffect > 0){
+		if(skillbonus > 0){
 			for(int i=0; i < 3; i++){
-				m_activeskill[i].cooltime -= m_activeskill[i].cooltime * youtubeffect;
+				m_activeskill[i].cooltime -= m_activeskill[i].cooltime * skillbonus;
 				m_timer_skill[i] = m_activeskill[i].cooltime;
 			}
 		}
