@@ -1143,10 +1143,10 @@ public class GPlayer : GClient {
 			break;
 			case 4:{// healing light
 				m_runs.play_wave(10);
-				foreach(GameObject cinda in GClient.m_armies){
-					GPlayer cn = cinda.GetComponent<GPlayer>();
-					int point = (int)(cn.m_mhp * m_activeskill[0].get_point());
-					begin_heal(cinda, point);				
+				foreach(GameObject obj in GClient.m_armies){
+					GPlayer hero = obj.GetComponent<GPlayer>();
+					int point = (int)(hero.m_mhp * m_activeskill[0].get_point());
+					begin_heal(obj, point);				
 				}
 			}
             break;
@@ -1427,8 +1427,8 @@ public class GPlayer : GClient {
 					skilltype = GTimeEvent.EType.SongOfBlessing;
 				}
 				foreach(GameObject obj in GClient.m_armies){
-					GPlayer cinda = obj.GetComponent<GPlayer>();
-					cinda.create_skillevent(skilltype, skilleft, clr, skilltime, 0);
+					GPlayer hero = obj.GetComponent<GPlayer>();
+					hero.create_skillevent(skilltype, skilleft, clr, skilltime, 0);
 					GameRuns.create_body_effect(obj, effname, 0f, 0f);
 				}
 			}
@@ -1509,8 +1509,8 @@ public class GPlayer : GClient {
 					skilltime += 5f;
 
 				foreach(GameObject obj in GClient.m_armies){
-					GPlayer cinda = obj.GetComponent<GPlayer>();
-					cinda.create_skillevent (GTimeEvent.EType.HolyShield, skilltime, new Color(0.7f, 0.7f, 1f, 1f), skillpoint, 0);
+					GPlayer hero = obj.GetComponent<GPlayer>();
+					hero.create_skillevent (GTimeEvent.EType.HolyShield, skilltime, new Color(0.7f, 0.7f, 1f, 1f), skillpoint, 0);
 					GameRuns.create_body_effect(obj, "prefabs/holyshield");
 				}
 			}
