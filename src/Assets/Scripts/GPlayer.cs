@@ -1473,11 +1473,11 @@ public class GPlayer : GClient {
 			break;
             case 27:
                 {
-                    GameObject found1 = find_front_enemy();
-                    if (found1 != null)
+                    GameObject found = find_front_enemy();
+                    if (found != null)
                     {
                         int point = get_atk(m_activeskill[2]) / 5;
-                        GClient monster = found1.GetComponent<GClient>();
+                        GClient monster = found.GetComponent<GClient>();
                         monster.set_damage(this, point);
                         monster.set_anim_speed("idle", 1f);
                         monster.set_anim_speed("damage", 1f);
@@ -1485,11 +1485,11 @@ public class GPlayer : GClient {
                         {
                             m_runs.play_wave(23);
                             monster.addFlag(EF_KNOCKDOWN);
-                            monster.set_blow_velocity(found1.transform.position.x > transform.position.x ? 1f : -1f, 0, 3, 0.8f);
+                            monster.set_blow_velocity(found.transform.position.x > transform.position.x ? 1f : -1f, 0, 3, 0.8f);
                         }
 
-                        GameRuns.create_body_effect(found1, "prefabs/attackeft04",
-                        (transform.position.x > found1.transform.position.x) ? 40 : -40, Random.Range(0, 40));
+                        GameRuns.create_body_effect(found, "prefabs/attackeft04",
+                        (transform.position.x > found.transform.position.x) ? 40 : -40, Random.Range(0, 40));
                         m_runs.set_camera_shake(1);
                     }
                 }
@@ -1497,9 +1497,9 @@ public class GPlayer : GClient {
             case 28:{
 				m_runs.play_wave(7);
 				
-				float skilltime2 = 10f;
-				float skillpoint2 = m_activeskill[0].get_point();
-				create_skillevent (GTimeEvent.EType.HolyShield, skilltime2, new Color(0.7f, 0.7f, 1f, 1f), skillpoint2, 0);
+				float skilltime = 10f;
+				float skillpoint = m_activeskill[0].get_point();
+				create_skillevent (GTimeEvent.EType.HolyShield, skilltime, new Color(0.7f, 0.7f, 1f, 1f), skillpoint, 0);
 			}
 			break;
 			case 30:{//silver shield
@@ -1555,14 +1555,14 @@ public class GPlayer : GClient {
 				m_runs.play_wave(15);
 				m_runs.set_camera_shake(0);
 
-				int point1 = get_atk(m_activeskill[2]);
+				int point = get_atk(m_activeskill[2]);
 				foreach(GameObject obj in GClient.m_mobs){
 					float dist = define.Instance.get_distance(gameObject, obj);
 					if(dist < 150f){
 						GClient mc = obj.GetComponent<GClient>();
 						mc.addFlag(EF_BLOW);
 						mc.set_blow_velocity(obj.transform.position.x>transform.position.x?1f:-1f, 0, 2f, 0.8f);
-						mc.set_damage(this, point1);
+						mc.set_damage(this, point);
 					}
 				}
 			}
