@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using SmoothMoves;
 
-public class GPlayer : global::GClient {
+public class GPlayer : GClient {
 
 	public static bool m_uimode;
     public static GPlayer m_chivalry;
@@ -41,7 +41,7 @@ public class GPlayer : global::GClient {
             m_clr.a = 1f;
 			m_anim.SetMeshColor(m_clr);
 
-            if (find_passiveskill(82)) {
+            if (find_passiveskill((int)PassiveSkill.Warp)) {
                 m_warpgauge = Instantiate(Resources.Load("prefabs/warpgauge")) as GameObject;
                 m_warpgauge.gameObject.SetActive(false);
 
@@ -164,7 +164,7 @@ public class GPlayer : global::GClient {
 			m_anim.RestoreTextures();
 
 		float atspeed = 1f;
-		float youtubeffect = 0f;
+		float skillbonus = 0f;
 		float chpbuff = 1f;
 		float atkbuff = 1f;
 		float defbuff = 1f;
@@ -218,7 +218,7 @@ public class GPlayer : global::GClient {
 						else if(item.optype[j] == 5)// 이동속도 %
 							mvsbuff += item.opvalue[j] * 0.01f;
 						else if(item.optype[j] == 6)//  스킬 보너스 %
-							youtubeffect += item.opvalue[j] * 0.01f;
+							skillbonus += item.opvalue[j] * 0.01f;
 					}
 				}
 			}
@@ -258,7 +258,6 @@ public class GPlayer : global::GClient {
 		for (int i = 0; i < 11; i++) {
 			aSkill sk = SkillData.arrays [at.skill [i]-1];
 			if (sk.kind == 0) {
-				m_activeskill[j2] = null;
 				m_activeskill [j2] = new aSkill ();
 				m_activeskill [j2].copy (sk);
 				m_activeskill [j2].Lv = define.get_skillLv (kind * 11 + i);
@@ -269,8 +268,8 @@ public class GPlayer : global::GClient {
 				m_passiveskill[k++] = sk.idx;
 		}
 
-        if (find_passiveskill(81)) youtubeffect += 0.1f;
-        if (find_passiveskill(98)) youtubeffect += 0.15f;
+        if (find_passiveskill(81)) skillbonus += 0.1f;
+        if (find_passiveskill(98)) skillbonus += 0.15f;
         if (find_passiveskill(88)) {
             m_activeskill[0].cooltime -= m_activeskill[0].cooltime * 0.15f;
             m_timer_skill[0] = m_activeskill[0].cooltime;
@@ -293,9 +292,9 @@ public class GPlayer : global::GClient {
 		set_anim_speed("move", mvsbuff);
 		
 		//skill speed
-		if(youtubeffect > 0){
+		if(skillbonus > 0){
 			for(int i=0; i < 3; i++){
-				m_activeskill[i].cooltime -= m_activeskill[i].cooltime * youtubeffect;
+				m_activeskill[i].cooltime -= m_activeskill[i].cooltime * skillbonus;
 				m_timer_skill[i] = m_activeskill[i].cooltime;
 			}
 		}
@@ -446,9 +445,9 @@ public class GPlayer : global::GClient {
 		}
 
         if (lasttimer < 1f && m_timer_recovery >= 1f && find_passiveskill(80)) {
-            bool value = (m_chp < (int)(m_mhp * 0.3f)) ? true : false;
+            bool lowhp = m_chp < (int)(m_mhp * 0.3f);
             GTimeEvent evt = find_skillevent(GTimeEvent.EType.PotenPower);
-            if (value && evt == null) {
+            if (lowhp && evt == null) {
                 float skval = 0.3f;
                 create_skillevent(GTimeEvent.EType.PotenPower, 10000f, new Color(1f, 0.6f, 0f, 1), skval, 0);
 
@@ -456,7 +455,7 @@ public class GPlayer : global::GClient {
                 set_anim_speed("attack1", m_anim["attack1"].speed + skval);
                 set_anim_speed("move", m_anim["move"].speed + skval);
             }
-            else if (!value && evt != null) {
+            else if (!lowhp && evt != null) {
                 evt.time = 0.01f;
             }
         }
@@ -496,7 +495,7 @@ public class GPlayer : global::GClient {
 
 	// Update is called once per frame
 	void Update () {
-		if (((int) GameRuns.m_state) > 1 || m_uimode || Time.deltaTime == 0f || (m_shadow == null))
+		if (GameRuns.m_state > GameRuns.GameState.Run || m_uimode || Time.deltaTime == 0f || (m_shadow == null))
 			return;
 		
 		update_pushing ();
@@ -504,7 +503,7 @@ public class GPlayer : global::GClient {
 		Vector3 pos = transform.position;
 		Vector3 scale = transform.localScale;
 
-		if(m_timer_blow > 0f && m_timer_blow > 0f) {
+		if(m_timer_blow > 0f) {
 			m_timer_blow -= Time.deltaTime;
 
 			if(m_timer_blow <= 0f) m_timer_blow = 0f;
@@ -628,7 +627,7 @@ public class GPlayer : global::GClient {
 		
 		// Check defense
 		if((m_flag & EF_NONE_MOTION) == 0 ){
-			int minpoint = (int)(p / 5);
+			int minpoint = p / 5;
 			if(minpoint < 1) minpoint = 1;
 			p -= get_def ();
 			if(p < minpoint) p = minpoint;
@@ -940,7 +939,7 @@ public class GPlayer : global::GClient {
 		GClient tg = target.GetComponent<GClient>();
 		tg.set_healpoint (point);
 		
-		int gg = (int)m_aggle;
+		int gg = m_aggle;
 		if(m_state >= State.Skill0)
 			gg = (int)(m_aggle * 1.5f);
 		if(GClient.m_mobs.Length > 0){
@@ -1144,10 +1143,10 @@ public class GPlayer : global::GClient {
 			break;
 			case 4:{// healing light
 				m_runs.play_wave(10);
-				foreach(GameObject cinda in GClient.m_armies){
-					GPlayer cn = cinda.GetComponent<GPlayer>();
-					int point = (int)(cn.m_mhp * m_activeskill[0].get_point());
-					begin_heal(cinda, point);				
+				foreach(GameObject obj in GClient.m_armies){
+					GPlayer hero = obj.GetComponent<GPlayer>();
+					int point = (int)(hero.m_mhp * m_activeskill[0].get_point());
+					begin_heal(obj, point);				
 				}
 			}
             break;
@@ -1266,7 +1265,7 @@ public class GPlayer : global::GClient {
 			}
 			break;
 			case 12:{
-				int point = (int)(get_atk(m_activeskill[2]));
+				int point = get_atk(m_activeskill[2]);
 				foreach(GameObject obj in GClient.m_mobs){
 					GClient mob = obj.GetComponent<GClient>();
 					mob.set_damage(this, point);
@@ -1295,13 +1294,13 @@ public class GPlayer : global::GClient {
 				float radius = 120f;
 				
 				if(skidx == 15){
-					point = (int)(get_atk(m_activeskill[2]));
+					point = get_atk(m_activeskill[2]);
 					m_runs.play_wave(15);
 					radius = 130f;
 					m_runs.set_camera_shake(0);
 				}
 				else if(skidx == 29){
-					point = (int)(get_atk(m_activeskill[1]));
+					point = get_atk(m_activeskill[1]);
 					m_runs.play_wave(11);
 					radius = 180f;
 				}
@@ -1354,7 +1353,7 @@ public class GPlayer : global::GClient {
 			}
 			break;
 			case 18:{
-				int point = (int)(get_atk(m_activeskill[2]));
+				int point = get_atk(m_activeskill[2]);
 				foreach(GameObject obj in GClient.m_mobs){
 					GClient mc = obj.GetComponent<GClient>();
 					mc.set_damage(this, point);
@@ -1378,7 +1377,7 @@ public class GPlayer : global::GClient {
 			}
 			break;
 			case 21:{
-				int point = (int)(get_atk(m_activeskill[2]));
+				int point = get_atk(m_activeskill[2]);
 				foreach(GameObject obj in GClient.m_mobs){
 					GClient mc = obj.GetComponent<GClient>();
 					if(is_frontage(obj, 130f)){
@@ -1428,8 +1427,8 @@ public class GPlayer : global::GClient {
 					skilltype = GTimeEvent.EType.SongOfBlessing;
 				}
 				foreach(GameObject obj in GClient.m_armies){
-					GPlayer cinda = obj.GetComponent<GPlayer>();
-					cinda.create_skillevent(skilltype, skilleft, clr, skilltime, 0);
+					GPlayer hero = obj.GetComponent<GPlayer>();
+					hero.create_skillevent(skilltype, skilleft, clr, skilltime, 0);
 					GameRuns.create_body_effect(obj, effname, 0f, 0f);
 				}
 			}
@@ -1440,7 +1439,7 @@ public class GPlayer : global::GClient {
 				if(m_target != null && is_frontage(m_target, 120.0f)){
 					m_runs.play_wave(23);
 					
-					int point = (int)(get_atk(m_activeskill[0]));
+					int point = get_atk(m_activeskill[0]);
 					
 					GClient target = m_target.GetComponent<GClient>();
 					target.set_damage(this, point);
@@ -1474,11 +1473,11 @@ public class GPlayer : global::GClient {
 			break;
             case 27:
                 {
-                    GameObject found1 = find_front_enemy();
-                    if (found1 != null)
+                    GameObject found = find_front_enemy();
+                    if (found != null)
                     {
-                        int point = (int)(get_atk(m_activeskill[2])) / 5;
-                        GClient monster = found1.GetComponent<GClient>();
+                        int point = get_atk(m_activeskill[2]) / 5;
+                        GClient monster = found.GetComponent<GClient>();
                         monster.set_damage(this, point);
                         monster.set_anim_speed("idle", 1f);
                         monster.set_anim_speed("damage", 1f);
@@ -1486,11 +1485,11 @@ public class GPlayer : global::GClient {
                         {
                             m_runs.play_wave(23);
                             monster.addFlag(EF_KNOCKDOWN);
-                            monster.set_blow_velocity(found1.transform.position.x > transform.position.x ? 1f : -1f, 0, 3, 0.8f);
+                            monster.set_blow_velocity(found.transform.position.x > transform.position.x ? 1f : -1f, 0, 3, 0.8f);
                         }
 
-                        GameRuns.create_body_effect(found1, "prefabs/attackeft04",
-                        (transform.position.x > found1.transform.position.x) ? 40 : -40, Random.Range(0, 40));
+                        GameRuns.create_body_effect(found, "prefabs/attackeft04",
+                        (transform.position.x > found.transform.position.x) ? 40 : -40, Random.Range(0, 40));
                         m_runs.set_camera_shake(1);
                     }
                 }
@@ -1498,9 +1497,9 @@ public class GPlayer : global::GClient {
             case 28:{
 				m_runs.play_wave(7);
 				
-				float skilltime2 = 10f;
-				float skillpoint2 = m_activeskill[0].get_point();
-				create_skillevent (GTimeEvent.EType.HolyShield, skilltime2, new Color(0.7f, 0.7f, 1f, 1f), skillpoint2, 0);
+				float skilltime = 10f;
+				float skillpoint = m_activeskill[0].get_point();
+				create_skillevent (GTimeEvent.EType.HolyShield, skilltime, new Color(0.7f, 0.7f, 1f, 1f), skillpoint, 0);
 			}
 			break;
 			case 30:{//silver shield
@@ -1510,8 +1509,8 @@ public class GPlayer : global::GClient {
 					skilltime += 5f;
 
 				foreach(GameObject obj in GClient.m_armies){
-					GPlayer cinda = obj.GetComponent<GPlayer>();
-					cinda.create_skillevent (GTimeEvent.EType.HolyShield, skilltime, new Color(0.7f, 0.7f, 1f, 1f), skillpoint, 0);
+					GPlayer hero = obj.GetComponent<GPlayer>();
+					hero.create_skillevent (GTimeEvent.EType.HolyShield, skilltime, new Color(0.7f, 0.7f, 1f, 1f), skillpoint, 0);
 					GameRuns.create_body_effect(obj, "prefabs/holyshield");
 				}
 			}
@@ -1556,14 +1555,14 @@ public class GPlayer : global::GClient {
 				m_runs.play_wave(15);
 				m_runs.set_camera_shake(0);
 
-				int point1 = (int)(get_atk(m_activeskill[2]));
+				int point = get_atk(m_activeskill[2]);
 				foreach(GameObject obj in GClient.m_mobs){
 					float dist = define.Instance.get_distance(gameObject, obj);
 					if(dist < 150f){
 						GClient mc = obj.GetComponent<GClient>();
 						mc.addFlag(EF_BLOW);
 						mc.set_blow_velocity(obj.transform.position.x>transform.position.x?1f:-1f, 0, 2f, 0.8f);
-						mc.set_damage(this, point1);
+						mc.set_damage(this, point);
 					}
 				}
 			}
@@ -1575,7 +1574,7 @@ public class GPlayer : global::GClient {
 		switch(m_skillindex){
 			case 31:
 				if(m_target != null){
-					int point = (int)(get_atk(m_activeskill[0]));
+					int point = get_atk(m_activeskill[0]);
 					GClient tg = m_target.GetComponent<GClient>();
 					tg.set_damage(this, point);
 					tg.addFlag(EF_BLOW);
@@ -1584,7 +1583,7 @@ public class GPlayer : global::GClient {
 			break;
 			case 32:
 				if(m_target != null){
-					int point = (int)(get_atk(m_activeskill[1]));
+					int point = get_atk(m_activeskill[1]);
 					foreach(GameObject obj in GClient.m_mobs){
 						float dist = define.Instance.get_distance(m_target, obj);
 						if(dist < 110f){
@@ -1600,7 +1599,7 @@ public class GPlayer : global::GClient {
 				}
 			break;
 			case 33:{
-				int point = (int)(get_atk(m_activeskill[2]));
+				int point = get_atk(m_activeskill[2]);
 				foreach(GameObject obj in GClient.m_mobs){
 					GClient mc = obj.GetComponent<GClient>();
 					mc.addFlag(EF_BLOW);
