@@ -97,7 +97,7 @@ public class define : MonoBehaviour
 
 	public static int _viarate = 1;
 	public static int _prologue = 0;
-	public static ItemSlot[] _inven = new ItemSlot[16];
+	public static ItemSlot[] _inven = new ItemSlot[(int)ItemSlot.Type.Size];
 	public static List< int > _players = new List< int >();
 
 	public static int[] _holdheros = new int[10];
@@ -250,7 +250,7 @@ public class define : MonoBehaviour
 			}
 		}
 		
-        for ( int i = 0; i < 16; ++i )      // 16 item
+        for ( int i = 0; i < (int)ItemSlot.Type.Size; ++i )      // 16 item
         {
         	_inven[i] = ItemSlot.create(0);
         	_inven[i].empty();
@@ -510,7 +510,7 @@ public class define : MonoBehaviour
         
         int i;
         string ninven = string.Empty;
-        for (i = 0; i < 16; ++i)
+        for (i = 0; i < (int)ItemSlot.Type.Size; ++i)
         {
             ninven += _inven[i].idx + ",";
             ninven += _inven[i].Lv + ",";
