@@ -113,7 +113,7 @@ public abstract class GClient: GObject
 	{
         m_anipause = false;
         m_hitpoint = 0;
-        bool isFirst = m_shadow == null ? true : false;
+        bool isFirst = m_shadow == null;
         if (m_runs == null)
         {
             m_runs = GameObject.FindWithTag("GameState").GetComponent<GameBasic>();

@@ -623,9 +623,9 @@ public class define : MonoBehaviour
 	{
 		_viarate = PlayerPrefs.GetInt("viarate", 1);
         int convertbyte = PlayerPrefs.GetInt("enablesound", 1);
-        _enablesound = convertbyte == 1? true : false;
+        _enablesound = convertbyte == 1;
         convertbyte = PlayerPrefs.GetInt("enablemusic", 1);
-        _enablemusic = convertbyte == 1? true : false;
+        _enablemusic = convertbyte == 1;
 	}
 
     public void read_information_from_playerprefabs()
