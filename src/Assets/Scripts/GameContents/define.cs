@@ -280,9 +280,7 @@ public class define : MonoBehaviour
         		for ( int j = 0; j < 11; ++j ) // skills[11]
             // 스킬 데이터 초기화, 업데이트
 	        	{
-	        		int n = i * 11 + j;
-	                int k = j == 0 ? 1 : 0;
-	        		set_skillLv(n, k);
+	        		set_skillLv(i * 11 + j, j == 0 ? 1 : 0);
 	        	}
 	        
 	        for ( int i = 0; i < BUILD_VERSION; ++ i )
@@ -979,8 +977,7 @@ public class define : MonoBehaviour
 	public int GetIndexFromString(string str, string token)
 	{
 		string convertstr = str.TrimStart(token.ToCharArray());
-		int convertvalue = int.Parse(convertstr);
-		return convertvalue;
+		return int.Parse(convertstr);
 	}
 	
 	public static bool GetFlag(uint flag, uint c)
@@ -1192,8 +1189,7 @@ public class define : MonoBehaviour
 			return;
 		
 		string filename = Path.GetFileName( imageURL );
-		string path = dataPath;
-		string filepath = path + "/" + filename;
+		string filepath = dataPath + "/" + filename;
 
 		byte[] bytes = tex.EncodeToPNG();
 	
@@ -1242,17 +1238,15 @@ public class define : MonoBehaviour
 	{
 		float range = max - min;
 		float clipped = value - min;
-		float rate = clipped / range;
 		
-		return rate;
+		return clipped / range;
 	}
 	
 	public float GetRateValue(float min, float max, float per)
 	{
 		float range = max - min;
 		float value = range * per;
-		float result = value + min;
 		
-		return result;
+		return value + min;
 	}
 }
