@@ -626,7 +626,7 @@ public class define : MonoBehaviour
         _enablemusic = convertbyte == 1;
 	}
 
-    public void read_information_from_playerprefabs()
+    public void read_information_from_playerprefs()
     {
         string FileVersion = PlayerPrefs.GetString("FileVersion");
         if ( FileVersion != "1.00" )
@@ -816,7 +816,7 @@ public class define : MonoBehaviour
             {
                 if ( PlayerPrefs.HasKey("coin") == true )
                 {
-                    read_information_from_playerprefabs(); // 옛날 플레이어 에서 읽어온 정보를 파일에 저장한다.
+                    read_information_from_playerprefs(); // 옛날 플레이어 에서 읽어온 정보를 파일에 저장한다.
                     return; // 여기는 처음 실행되는 곳으로 읽을 필요가 없어 return
                 }
                 else
