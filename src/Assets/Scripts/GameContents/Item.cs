@@ -101,12 +101,12 @@ public class ItemSlot
 		if (idx > 0 && idx <= ItemData.arrays.Count) {
 			aItem item = ItemData.arrays[idx-1];
 			int[] ar = new int[7] {item.attup, item.defup, item.chpup, item.autohp, item.attspeed, item.movspeed, item.cooltime};
-			int lv, op;
-			for(op=0, lv=0; op < 7; op++) {
+			int n, op;
+			for(op=0, n=0; op < 7; op++) {
 				if (ar[op] > 0) {
-						s.optype[lv] = op;
-						s.opvalue[lv] = ar[op];
-						if (++lv >= 3) break;
+						s.optype[n] = op;
+						s.opvalue[n] = ar[op];
+						if (++n >= 3) break;
 				}
 			}
 		}
