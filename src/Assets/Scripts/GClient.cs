@@ -104,7 +104,7 @@ public abstract class GClient: GObject
 	public abstract void EndDied();
 	public abstract void EndDamage();
 	public abstract void EndDown();
-    public abstract void PlaySound(string iTag);
+    public abstract void PlaySound(string strTag);
 
     /*
 	 * Protected Member Functions
