@@ -203,8 +203,7 @@ public abstract class GClient: GObject
 	}
 	public bool is_inbattle_area() 
     {
-		Rect r = GameRuns.m_battlefield;
-		if (r.Contains(transform.position))
+		if (GameRuns.m_battlefield.Contains(transform.position))
         {
             return true;
         }

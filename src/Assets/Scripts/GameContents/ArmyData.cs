@@ -39,19 +39,16 @@ public class ArmyData
 
 	public static int getchp(int idx)
 	{
-		aArmy ar = arrays[idx];
-		return ar.chp;
+		return arrays[idx].chp;
 	}
 
 	public static int getatt(int idx)
 	{
-		aArmy ar = arrays[idx];
-		return ar.att;
+		return arrays[idx].att;
 	}
 
 	public static int getdef(int idx)
 	{
-		aArmy ar = arrays[idx];
-		return ar.def;
+		return arrays[idx].def;
 	}
 }

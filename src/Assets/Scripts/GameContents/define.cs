@@ -299,8 +299,7 @@ public class define : MonoBehaviour
             int s = line[i].IndexOf(',');
 			m_texts[i] = line[i].Remove(0, s + 1);
 			
-			int check_n = m_texts[i].IndexOf("$");
-			if ( check_n > -1 )
+			if ( m_texts[i].IndexOf("$") > -1 )
 			{
 				m_texts[i] = m_texts[i].Replace("$", "\n");
 			}
