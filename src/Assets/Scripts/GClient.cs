@@ -104,7 +104,7 @@ public abstract class GClient: GObject
 	public abstract void EndDied();
 	public abstract void EndDamage();
 	public abstract void EndDown();
-    public abstract void PlaySound(string iTag);
+    public abstract void PlaySound(string strTag);
 
     /*
 	 * Protected Member Functions
@@ -113,7 +113,7 @@ public abstract class GClient: GObject
 	{
         m_anipause = false;
         m_hitpoint = 0;
-        bool isFirst = m_shadow == null ? true : false;
+        bool isFirst = m_shadow == null;
         if (m_runs == null)
         {
             m_runs = GameObject.FindWithTag("GameState").GetComponent<GameBasic>();
@@ -203,8 +203,7 @@ public abstract class GClient: GObject
 	}
 	public bool is_inbattle_area() 
     {
-		Rect r = GameRuns.m_battlefield;
-		if (r.Contains(transform.position))
+		if (GameRuns.m_battlefield.Contains(transform.position))
         {
             return true;
         }

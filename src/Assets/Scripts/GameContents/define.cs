@@ -97,7 +97,7 @@ public class define : MonoBehaviour
 
 	public static int _viarate = 1;
 	public static int _prologue = 0;
-	public static ItemSlot[] _inven = new ItemSlot[16];
+	public static ItemSlot[] _inven = new ItemSlot[(int)ItemSlot.Type.Size];
 	public static List< int > _players = new List< int >();
 
 	public static int[] _holdheros = new int[10];
@@ -250,7 +250,7 @@ public class define : MonoBehaviour
 			}
 		}
 		
-        for ( int i = 0; i < 16; ++i )      // 16 item
+        for ( int i = 0; i < (int)ItemSlot.Type.Size; ++i )      // 16 item
         {
         	_inven[i] = ItemSlot.create(0);
         	_inven[i].empty();
@@ -280,9 +280,7 @@ public class define : MonoBehaviour
         		for ( int j = 0; j < 11; ++j ) // skills[11]
             // 스킬 데이터 초기화, 업데이트
 	        	{
-	        		int n = i * 11 + j;
-	                int k = j == 0 ? 1 : 0;
-	        		set_skillLv(n, k);
+	        		set_skillLv(i * 11 + j, j == 0 ? 1 : 0);
 	        	}
 	        
 	        for ( int i = 0; i < BUILD_VERSION; ++ i )
@@ -301,8 +299,7 @@ public class define : MonoBehaviour
             int s = line[i].IndexOf(',');
 			m_texts[i] = line[i].Remove(0, s + 1);
 			
-			int check_n = m_texts[i].IndexOf("$");
-			if ( check_n > -1 )
+			if ( m_texts[i].IndexOf("$") > -1 )
 			{
 				m_texts[i] = m_texts[i].Replace("$", "\n");
 			}
@@ -510,7 +507,7 @@ public class define : MonoBehaviour
         
         int i;
         string ninven = string.Empty;
-        for (i = 0; i < 16; ++i)
+        for (i = 0; i < (int)ItemSlot.Type.Size; ++i)
         {
             ninven += _inven[i].idx + ",";
             ninven += _inven[i].Lv + ",";
@@ -623,12 +620,12 @@ public class define : MonoBehaviour
 	{
 		_viarate = PlayerPrefs.GetInt("viarate", 1);
         int convertbyte = PlayerPrefs.GetInt("enablesound", 1);
-        _enablesound = convertbyte == 1? true : false;
+        _enablesound = convertbyte == 1;
         convertbyte = PlayerPrefs.GetInt("enablemusic", 1);
-        _enablemusic = convertbyte == 1? true : false;
+        _enablemusic = convertbyte == 1;
 	}
 
-    public void read_information_from_playerprefabs()
+    public void read_information_from_playerprefs()
     {
         string FileVersion = PlayerPrefs.GetString("FileVersion");
         if ( FileVersion != "1.00" )
@@ -818,7 +815,7 @@ public class define : MonoBehaviour
             {
                 if ( PlayerPrefs.HasKey("coin") == true )
                 {
-                    read_information_from_playerprefabs(); // 옛날 플레이어 에서 읽어온 정보를 파일에 저장한다.
+                    read_information_from_playerprefs(); // 옛날 플레이어 에서 읽어온 정보를 파일에 저장한다.
                     return; // 여기는 처음 실행되는 곳으로 읽을 필요가 없어 return
                 }
                 else
@@ -979,8 +976,7 @@ public class define : MonoBehaviour
 	public int GetIndexFromString(string str, string token)
 	{
 		string convertstr = str.TrimStart(token.ToCharArray());
-		int convertvalue = int.Parse(convertstr);
-		return convertvalue;
+		return int.Parse(convertstr);
 	}
 	
 	public static bool GetFlag(uint flag, uint c)
@@ -1192,8 +1188,7 @@ public class define : MonoBehaviour
 			return;
 		
 		string filename = Path.GetFileName( imageURL );
-		string path = dataPath;
-		string filepath = path + "/" + filename;
+		string filepath = dataPath + "/" + filename;
 
 		byte[] bytes = tex.EncodeToPNG();
 	
@@ -1242,17 +1237,15 @@ public class define : MonoBehaviour
 	{
 		float range = max - min;
 		float clipped = value - min;
-		float rate = clipped / range;
 		
-		return rate;
+		return clipped / range;
 	}
 	
 	public float GetRateValue(float min, float max, float per)
 	{
 		float range = max - min;
 		float value = range * per;
-		float result = value + min;
 		
-		return result;
+		return value + min;
 	}
 }
