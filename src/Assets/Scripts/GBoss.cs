@@ -655,9 +655,9 @@ public class GBoss : GClient
 			if (evt.tag.Contains("Ready"))
 			{
 				m_non_targeted = true;
-				foreach(GameObject m_army in GClient.m_armies)
+				foreach(GameObject ga in GClient.m_armies)
 				{
-					GPlayer player = m_army.GetComponent<GPlayer>();
+					GPlayer player = ga.GetComponent<GPlayer>();
 					if (player.m_target == this.gameObject)
 					{
 						player.set_anim(State.Idle, "idle");
@@ -837,17 +837,17 @@ public class GBoss : GClient
 			}
 			break;
 		case 65:
-			foreach(GameObject m_mob in GClient.m_armies)
+			foreach(GameObject ga in GClient.m_armies)
 			{
-				float dist = define.Instance.get_distance(m_mob.transform.position.x, m_mob.transform.position.y,
+				float dist = define.Instance.get_distance(ga.transform.position.x, ga.transform.position.y,
 				                                          transform.position.x, transform.position.y);
 				if (dist < 120.0f)
 				{
-					GClient attobj = m_mob.GetComponent<GClient>();
+					GClient attobj = ga.GetComponent<GClient>();
 					attobj.addFlag(GObject.EF_PALSY);
 					attobj.set_damage(this, 1);
 					attobj.m_statustime = (define._hard == 0) ? 5f : 8f;
-					GameRuns.create_body_effect(m_mob, "prefabs/murderous", 0, 10f, -1f);
+					GameRuns.create_body_effect(ga, "prefabs/murderous", 0, 10f, -1f);
 				}
 			}
 			break;
