@@ -708,9 +708,9 @@ public class GBoss : GClient
 				m_runs.play_wave(6);
 				foreach(GameObject ga in GClient.m_armies)
 				{
-					float prQ = Mathf.Abs(gameObject.transform.position.x - ga.transform.position.x);
-					float prY = Mathf.Abs(gameObject.transform.position.y - ga.transform.position.y);
-					if (prQ < 120.0f && prY < 60)
+					float dx = Mathf.Abs(gameObject.transform.position.x - ga.transform.position.x);
+					float dy = Mathf.Abs(gameObject.transform.position.y - ga.transform.position.y);
+					if (dx < 120.0f && dy < 60)
 					{
 						GClient attobj = ga.GetComponent<GClient>();
 						attobj.set_damage(this, (int)(m_atk * 3f));
@@ -787,8 +787,8 @@ public class GBoss : GClient
 			}
 			break;
 		case 63:
-			float stoval = (define._hard == 0) ? 10.0f : 15.0f;
-			create_skillevent(GTimeEvent.EType.Unrival, stoval, new Color(1.0f, 0.7f, 0.7f, 1.0f), 0.0f);
+			float duration = (define._hard == 0) ? 10.0f : 15.0f;
+			create_skillevent(GTimeEvent.EType.Unrival, duration, new Color(1.0f, 0.7f, 0.7f, 1.0f), 0.0f);
 			break;
 		case 64:
 			if (evt.tag.Contains("Ready"))
@@ -852,34 +852,34 @@ public class GBoss : GClient
 			}
 			break;
 		case 111:
-			string[] protxts = new string[5]{"prefabs/antimagic", "prefabs/antiphysic", "prefabs/antinear", "prefabs/antifar", "prefabs/antiheal"};
-			int rndnns = UnityEngine.Random.Range(0,5);
+			string[] prefabs = new string[5]{"prefabs/antimagic", "prefabs/antiphysic", "prefabs/antinear", "prefabs/antifar", "prefabs/antiheal"};
+			int rnd = UnityEngine.Random.Range(0,5);
 			foreach(GameObject ga in GClient.m_armies)
 			{
 				GPlayer player = ga.GetComponent<GPlayer>();
-				player.create_skillevent(GTimeEvent.EType.AntiMagic + rndnns, 10.0f, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0.0f);
+				player.create_skillevent(GTimeEvent.EType.AntiMagic + rnd, 10.0f, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0.0f);
 			}
-			GameRuns.create_body_effect(this.gameObject, protxts[rndnns], 0, 0, -0.1f);
+			GameRuns.create_body_effect(this.gameObject, prefabs[rnd], 0, 0, -0.1f);
 			break;
 		case 45:
-			string[] proint = new string[2]{"prefabs/antiphysic", "prefabs/antinear"};
-			int rndn = UnityEngine.Random.Range(0,2);
+			string[] prefabs2 = new string[2]{"prefabs/antiphysic", "prefabs/antinear"};
+			int rnd2 = UnityEngine.Random.Range(0,2);
 			foreach(GameObject ga in GClient.m_armies)
 			{
 				GPlayer player = ga.GetComponent<GPlayer>();
-				player.create_skillevent((rndn==0) ? GTimeEvent.EType.AntiPhysicAtk : GTimeEvent.EType.AntiNearAtk, 10.0f, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0.0f);
+				player.create_skillevent((rnd2==0) ? GTimeEvent.EType.AntiPhysicAtk : GTimeEvent.EType.AntiNearAtk, 10.0f, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0.0f);
 			}
-			GameRuns.create_body_effect(this.gameObject, proint[rndn], 0, 0, -0.1f);
+			GameRuns.create_body_effect(this.gameObject, prefabs2[rnd2], 0, 0, -0.1f);
 			break;
 		case 114:
-			string[] proinh = new string[2]{"prefabs/antiphysic", "prefabs/antimagic"};
-			int rndinh = UnityEngine.Random.Range(0,2);
+			string[] prefabs3 = new string[2]{"prefabs/antiphysic", "prefabs/antimagic"};
+			int rnd3 = UnityEngine.Random.Range(0,2);
 			foreach(GameObject ga in GClient.m_armies)
 			{
 				GPlayer player = ga.GetComponent<GPlayer>();
-				player.create_skillevent((rndinh==0) ? GTimeEvent.EType.AntiPhysicAtk : GTimeEvent.EType.AntiMagic, 10.0f, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0.0f);
+				player.create_skillevent((rnd3==0) ? GTimeEvent.EType.AntiPhysicAtk : GTimeEvent.EType.AntiMagic, 10.0f, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0.0f);
 			}
-			GameRuns.create_body_effect(this.gameObject, proinh[rndinh], 0, 0, -0.1f);
+			GameRuns.create_body_effect(this.gameObject, prefabs3[rnd3], 0, 0, -0.1f);
 			break;
 		}
 	}
