@@ -237,7 +237,7 @@ public class GMob : GClient
 		}
 		
 		Vector3 pos = transform.position;
-		float zero = 0F;
+		float released = 0F;
 		
 		for(int i = 0; i < m_skillevents.Count; ++i)
 		{
@@ -257,7 +257,7 @@ public class GMob : GClient
 				
 				if(et.type == GTimeEvent.EType.IceFreeze || et.type == GTimeEvent.EType.Palsy)
 				{
-					zero = 1F;
+					released = 1F;
 				}
 				m_skillevents.RemoveAt(i--);
 			}
@@ -266,7 +266,7 @@ public class GMob : GClient
 		GTimeEvent freeze = find_skillevent(GTimeEvent.EType.IceFreeze);
 		GTimeEvent palsy = find_skillevent(GTimeEvent.EType.Palsy);
 		
-		if(freeze == null && palsy == null && zero > 0F)
+		if(freeze == null && palsy == null && released > 0F)
 		{
 			set_anim_speed(1F);
 		}
