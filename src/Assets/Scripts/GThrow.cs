@@ -55,8 +55,8 @@ public class GThrow : MonoBehaviour {
 		GClient result=null;
 		
 		if(m_assailant>=0) {
-			GameObject[] army_objects=GameObject.FindGameObjectsWithTag(m_targetTag=="Army" ? "Mob" : "Army");
-			foreach (GameObject obj in army_objects) {
+			GameObject[] objects=GameObject.FindGameObjectsWithTag(m_targetTag=="Army" ? "Mob" : "Army");
+			foreach (GameObject obj in objects) {
 				GClient clnt = obj.GetComponent<GClient>();
 				if(clnt.m_idnr==m_assailant) {
 					result=clnt;
@@ -73,7 +73,7 @@ public class GThrow : MonoBehaviour {
 			return;
 		
 		Vector3 	pos=transform.position;
-		GameObject[] prefabs;
+		GameObject[] targets;
 
 		Vector3 difference=m_target-transform.position;
 		if(MKind.Arrow==m_kind) {
@@ -87,8 +87,8 @@ public class GThrow : MonoBehaviour {
 				if(m_object_skill) GameRuns.m_timer_skillrunning=0.05f;
 				float time=3;
 				string eft="prefabs/attackeft04";
-				prefabs=GameObject.FindGameObjectsWithTag(m_targetTag);
-				foreach (GameObject obj in prefabs) {
+				targets=GameObject.FindGameObjectsWithTag(m_targetTag);
+				foreach (GameObject obj in targets) {
 					GClient clnt = obj.GetComponent<GClient>();
 					if(m_targetIdnr==clnt.m_idnr) {
 						float efttime=30;
@@ -208,8 +208,8 @@ public class GThrow : MonoBehaviour {
 					OnceAnimation expl=GameRuns.find_charobj("prefabs/dynamitebombef").GetComponent<OnceAnimation>();
 					expl.initialize(false);
 					expl.set_position(new Vector3(transform.position.x,transform.position.y,transform.position.z));
-					prefabs=GameObject.FindGameObjectsWithTag(m_targetTag);
-					foreach (GameObject obj in prefabs) {
+					targets=GameObject.FindGameObjectsWithTag(m_targetTag);
+					foreach (GameObject obj in targets) {
 						float distance = define.Instance.get_distance(gameObject, obj);
 						if(distance<100f) {
 							GClient assailant=find_assailant();
