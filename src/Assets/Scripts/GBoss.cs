@@ -158,15 +158,12 @@ public class GBoss : GClient
 	int get_atk()
 	{
 		int atk = m_atk;
-		GTimeEvent gte = find_skillevent(GTimeEvent.EType.BossSkill_55);
-		if (gte != null)
+		if (find_skillevent(GTimeEvent.EType.BossSkill_55) != null)
 			atk += Mathf.RoundToInt(m_atk * 0.6f);
-		GTimeEvent gte2 = find_skillevent(GTimeEvent.EType.BossSkill_45);
-		if (gte2 != null)
+		if (find_skillevent(GTimeEvent.EType.BossSkill_45) != null)
 			atk += Mathf.RoundToInt(m_atk * 0.6f);
 
-		GTimeEvent gte3 = find_skillevent(GTimeEvent.EType.AttBuff);
-		if (gte3 != null)
+		if (find_skillevent(GTimeEvent.EType.AttBuff) != null)
 			atk += Mathf.RoundToInt(m_atk * 0.3f);
 		
 		return atk;
@@ -301,10 +298,8 @@ public class GBoss : GClient
 			float mov = 1.0f;
 			GTimeEvent gte = find_skillevent(GTimeEvent.EType.Quickness);
 			if (gte != null) mov += gte.power;
-			GTimeEvent gte2 = find_skillevent(GTimeEvent.EType.BossSkill_45);
-			if (gte2 != null) mov = 0.5f;
-			GTimeEvent gte3 = find_skillevent(GTimeEvent.EType.BossSkill_55);
-			if (gte3 != null) mov = 0.5f;
+			if (find_skillevent(GTimeEvent.EType.BossSkill_45) != null) mov = 0.5f;
+			if (find_skillevent(GTimeEvent.EType.BossSkill_55) != null) mov = 0.5f;
 			v3.x += m_velocity.x * m_movspeed * Time.deltaTime * mov;
 			v3.y += m_velocity.y * m_movspeed * Time.deltaTime * mov;
 			float dist2 = define.Instance.get_distance(v3.x, v3.y, m_destination.x, m_destination.y);
