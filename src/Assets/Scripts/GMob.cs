@@ -967,8 +967,7 @@ public class GMob : GClient
 				{
 					Vector3 position = transform.position;
 					
-					GameObject gameobject = GameRuns.find_charobj(m_kind == 2 ? "prefabs/knife00" : "prefabs/knife01");
-					GThrow gt = gameobject.GetComponent<GThrow>();
+					GThrow gt = GameRuns.find_charobj(m_kind == 2 ? "prefabs/knife00" : "prefabs/knife01").GetComponent<GThrow>();
 					
 					define.Instance.setPosition(gt.transform, ((m_velocity.x < 0F) ? -50F : 50F) + position.x, position.y, position.z - 1F);
 					
@@ -980,8 +979,7 @@ public class GMob : GClient
 				{
 					Vector3 position = transform.position;
 					
-					GameObject gameobject = GameRuns.find_charobj("prefabs/dynamite");
-					GThrow gt = gameobject.GetComponent<GThrow>();
+					GThrow gt = GameRuns.find_charobj("prefabs/dynamite").GetComponent<GThrow>();
 					
 					define.Instance.setPosition(gt.transform, ((m_velocity.x < 0F) ? -50F : 50F) + position.x, position.y, m_target.transform.position.z - 0.1F);
 					
@@ -1007,8 +1005,7 @@ public class GMob : GClient
 								gp.m_statustime = define._hard == 0 ? 4F : 6F;
 							}
 
-							GameObject go = GameRuns.find_charobj("prefabs/spiderweb");
-							OnceAnimation oa = go.GetComponent<OnceAnimation>();
+							OnceAnimation oa = GameRuns.find_charobj("prefabs/spiderweb").GetComponent<OnceAnimation>();
 
 							oa.initialize(false);
 							oa.set_lifetime(gp.m_statustime);
@@ -1021,8 +1018,7 @@ public class GMob : GClient
 					{
 						Vector3 position = transform.position;
 						
-						GameObject gameobject = GameRuns.find_charobj("prefabs/darkfireatt");
-						GThrow gt = gameobject.GetComponent<GThrow>();
+						GThrow gt = GameRuns.find_charobj("prefabs/darkfireatt").GetComponent<GThrow>();
 						
 						define.Instance.setPosition(gt.transform, ((m_velocity.x < 0F) ? -50F : 50F) + position.x, position.y, position.z - 1F);
 						

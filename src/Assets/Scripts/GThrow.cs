@@ -207,7 +207,7 @@ public class GThrow : MonoBehaviour {
 					m_shadow.gameObject.SetActive(false);
 					OnceAnimation expl=GameRuns.find_charobj("prefabs/dynamitebombef").GetComponent<OnceAnimation>();
 					expl.initialize(false);
-					expl.set_position(new Vector3(transform.position.x,transform.position.y,transform.position.z));
+					expl.set_position(transform.position);
 					targets=GameObject.FindGameObjectsWithTag(m_targetTag);
 					foreach (GameObject obj in targets) {
 						float distance = define.Instance.get_distance(gameObject, obj);
