@@ -158,15 +158,12 @@ public class GBoss : GClient
 	int get_atk()
 	{
 		int atk = m_atk;
-		GTimeEvent gte = find_skillevent(GTimeEvent.EType.BossSkill_55);
-		if (gte != null)
+		if (find_skillevent(GTimeEvent.EType.BossSkill_55) != null)
 			atk += Mathf.RoundToInt(m_atk * 0.6f);
-		GTimeEvent gte2 = find_skillevent(GTimeEvent.EType.BossSkill_45);
-		if (gte2 != null)
+		if (find_skillevent(GTimeEvent.EType.BossSkill_45) != null)
 			atk += Mathf.RoundToInt(m_atk * 0.6f);
 
-		GTimeEvent gte3 = find_skillevent(GTimeEvent.EType.AttBuff);
-		if (gte3 != null)
+		if (find_skillevent(GTimeEvent.EType.AttBuff) != null)
 			atk += Mathf.RoundToInt(m_atk * 0.3f);
 		
 		return atk;
@@ -301,10 +298,8 @@ public class GBoss : GClient
 			float mov = 1.0f;
 			GTimeEvent gte = find_skillevent(GTimeEvent.EType.Quickness);
 			if (gte != null) mov += gte.power;
-			GTimeEvent gte2 = find_skillevent(GTimeEvent.EType.BossSkill_45);
-			if (gte2 != null) mov = 0.5f;
-			GTimeEvent gte3 = find_skillevent(GTimeEvent.EType.BossSkill_55);
-			if (gte3 != null) mov = 0.5f;
+			if (find_skillevent(GTimeEvent.EType.BossSkill_45) != null) mov = 0.5f;
+			if (find_skillevent(GTimeEvent.EType.BossSkill_55) != null) mov = 0.5f;
 			v3.x += m_velocity.x * m_movspeed * Time.deltaTime * mov;
 			v3.y += m_velocity.y * m_movspeed * Time.deltaTime * mov;
 			float dist2 = define.Instance.get_distance(v3.x, v3.y, m_destination.x, m_destination.y);
@@ -655,9 +650,9 @@ public class GBoss : GClient
 			if (evt.tag.Contains("Ready"))
 			{
 				m_non_targeted = true;
-				foreach(GameObject m_army in GClient.m_armies)
+				foreach(GameObject ga in GClient.m_armies)
 				{
-					GPlayer player = m_army.GetComponent<GPlayer>();
+					GPlayer player = ga.GetComponent<GPlayer>();
 					if (player.m_target == this.gameObject)
 					{
 						player.set_anim(State.Idle, "idle");
@@ -708,9 +703,9 @@ public class GBoss : GClient
 				m_runs.play_wave(6);
 				foreach(GameObject ga in GClient.m_armies)
 				{
-					float prQ = Mathf.Abs(gameObject.transform.position.x - ga.transform.position.x);
-					float prY = Mathf.Abs(gameObject.transform.position.y - ga.transform.position.y);
-					if (prQ < 120.0f && prY < 60)
+					float dx = Mathf.Abs(gameObject.transform.position.x - ga.transform.position.x);
+					float dy = Mathf.Abs(gameObject.transform.position.y - ga.transform.position.y);
+					if (dx < 120.0f && dy < 60)
 					{
 						GClient attobj = ga.GetComponent<GClient>();
 						attobj.set_damage(this, (int)(m_atk * 3f));
@@ -787,8 +782,8 @@ public class GBoss : GClient
 			}
 			break;
 		case 63:
-			float stoval = (define._hard == 0) ? 10.0f : 15.0f;
-			create_skillevent(GTimeEvent.EType.Unrival, stoval, new Color(1.0f, 0.7f, 0.7f, 1.0f), 0.0f);
+			float duration = (define._hard == 0) ? 10.0f : 15.0f;
+			create_skillevent(GTimeEvent.EType.Unrival, duration, new Color(1.0f, 0.7f, 0.7f, 1.0f), 0.0f);
 			break;
 		case 64:
 			if (evt.tag.Contains("Ready"))
@@ -837,49 +832,49 @@ public class GBoss : GClient
 			}
 			break;
 		case 65:
-			foreach(GameObject m_mob in GClient.m_armies)
+			foreach(GameObject ga in GClient.m_armies)
 			{
-				float dist = define.Instance.get_distance(m_mob.transform.position.x, m_mob.transform.position.y,
+				float dist = define.Instance.get_distance(ga.transform.position.x, ga.transform.position.y,
 				                                          transform.position.x, transform.position.y);
 				if (dist < 120.0f)
 				{
-					GClient attobj = m_mob.GetComponent<GClient>();
+					GClient attobj = ga.GetComponent<GClient>();
 					attobj.addFlag(GObject.EF_PALSY);
 					attobj.set_damage(this, 1);
 					attobj.m_statustime = (define._hard == 0) ? 5f : 8f;
-					GameRuns.create_body_effect(m_mob, "prefabs/murderous", 0, 10f, -1f);
+					GameRuns.create_body_effect(ga, "prefabs/murderous", 0, 10f, -1f);
 				}
 			}
 			break;
 		case 111:
-			string[] protxts = new string[5]{"prefabs/antimagic", "prefabs/antiphysic", "prefabs/antinear", "prefabs/antifar", "prefabs/antiheal"};
-			int rndnns = UnityEngine.Random.Range(0,5);
+			string[] prefabs = new string[5]{"prefabs/antimagic", "prefabs/antiphysic", "prefabs/antinear", "prefabs/antifar", "prefabs/antiheal"};
+			int rnd = UnityEngine.Random.Range(0,5);
 			foreach(GameObject ga in GClient.m_armies)
 			{
 				GPlayer player = ga.GetComponent<GPlayer>();
-				player.create_skillevent(GTimeEvent.EType.AntiMagic + rndnns, 10.0f, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0.0f);
+				player.create_skillevent(GTimeEvent.EType.AntiMagic + rnd, 10.0f, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0.0f);
 			}
-			GameRuns.create_body_effect(this.gameObject, protxts[rndnns], 0, 0, -0.1f);
+			GameRuns.create_body_effect(this.gameObject, prefabs[rnd], 0, 0, -0.1f);
 			break;
 		case 45:
-			string[] proint = new string[2]{"prefabs/antiphysic", "prefabs/antinear"};
-			int rndn = UnityEngine.Random.Range(0,2);
+			string[] prefabs2 = new string[2]{"prefabs/antiphysic", "prefabs/antinear"};
+			int rnd2 = UnityEngine.Random.Range(0,2);
 			foreach(GameObject ga in GClient.m_armies)
 			{
 				GPlayer player = ga.GetComponent<GPlayer>();
-				player.create_skillevent((rndn==0) ? GTimeEvent.EType.AntiPhysicAtk : GTimeEvent.EType.AntiNearAtk, 10.0f, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0.0f);
+				player.create_skillevent((rnd2==0) ? GTimeEvent.EType.AntiPhysicAtk : GTimeEvent.EType.AntiNearAtk, 10.0f, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0.0f);
 			}
-			GameRuns.create_body_effect(this.gameObject, proint[rndn], 0, 0, -0.1f);
+			GameRuns.create_body_effect(this.gameObject, prefabs2[rnd2], 0, 0, -0.1f);
 			break;
 		case 114:
-			string[] proinh = new string[2]{"prefabs/antiphysic", "prefabs/antimagic"};
-			int rndinh = UnityEngine.Random.Range(0,2);
+			string[] prefabs3 = new string[2]{"prefabs/antiphysic", "prefabs/antimagic"};
+			int rnd3 = UnityEngine.Random.Range(0,2);
 			foreach(GameObject ga in GClient.m_armies)
 			{
 				GPlayer player = ga.GetComponent<GPlayer>();
-				player.create_skillevent((rndinh==0) ? GTimeEvent.EType.AntiPhysicAtk : GTimeEvent.EType.AntiMagic, 10.0f, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0.0f);
+				player.create_skillevent((rnd3==0) ? GTimeEvent.EType.AntiPhysicAtk : GTimeEvent.EType.AntiMagic, 10.0f, new Color(1.0f, 1.0f, 1.0f, 1.0f), 0.0f);
 			}
-			GameRuns.create_body_effect(this.gameObject, proinh[rndinh], 0, 0, -0.1f);
+			GameRuns.create_body_effect(this.gameObject, prefabs3[rnd3], 0, 0, -0.1f);
 			break;
 		}
 	}
