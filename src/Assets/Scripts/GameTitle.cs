@@ -90,7 +90,7 @@ public class GameTitle : GameBasic
 			
 			for(int i=0; i<3; i++)
 			{
-				m_signclr[i].gameObject.SetActive(i == m_count_signclr ? true : false);
+				m_signclr[i].gameObject.SetActive(i == m_count_signclr);
 			}
 		}
 		

@@ -95,7 +95,7 @@ public class UIPanelSelectHero:MonoBehaviour {
 			
 			m_home_gold[2].text = "" + ArmyData.arrays[heroidx].cost;
 			for ( int i = 0 ; i < 10 ; i++ ) {
-				m_employs[i].gameObject.SetActive(i + 2 == heroidx ? true : false);
+				m_employs[i].gameObject.SetActive(i + 2 == heroidx);
 			}
 		}
 	}

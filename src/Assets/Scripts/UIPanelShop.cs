@@ -372,10 +372,10 @@ public class UIPanelShop : MonoBehaviour
 			m_shop_valueicon_magic[1].spriteName = LA.def > 0 ? "shop_item_def" : "shop_item_att";
 			m_shop_value_magic[0].Text = "" + LA.chp;
 			m_shop_value_magic[1].Text = "" + (LA.def > 0 ? LA.def : LA.atk);
-			m_shop_valueicon_magic[0].gameObject.SetActive(LA.kind >= 12 ? false : true);
-			m_shop_valueicon_magic[1].gameObject.SetActive(LA.kind >= 12 ? false : true);
-			m_shop_value_magic[0].gameObject.SetActive(LA.kind >= 12 ? false : true);
-			m_shop_value_magic[1].gameObject.SetActive(LA.kind >= 12 ? false : true);
+			m_shop_valueicon_magic[0].gameObject.SetActive(LA.kind < 12);
+			m_shop_valueicon_magic[1].gameObject.SetActive(LA.kind < 12);
+			m_shop_value_magic[0].gameObject.SetActive(LA.kind < 12);
+			m_shop_value_magic[1].gameObject.SetActive(LA.kind < 12);
 
 			for(int i = 0; i < 3; i++) {
 				if(item.opvalue[i] > 0) {
@@ -394,12 +394,12 @@ public class UIPanelShop : MonoBehaviour
 			m_shop_valueicon[1].spriteName = LA.def > 0 ? "shop_item_def" : "shop_item_att";
 			m_shop_value[0].Text = "" + LA.chp;
 			m_shop_value[1].Text = "" + (LA.def > 0 ? LA.def : LA.atk);
-			m_shop_valueicon[0].gameObject.SetActive(LA.kind >= 12 ? false : true);
-			m_shop_valueicon[1].gameObject.SetActive(LA.kind >= 12 ? false : true);
-			m_shop_value[0].gameObject.SetActive(LA.kind >= 12 ? false : true);
-			m_shop_value[1].gameObject.SetActive(LA.kind >= 12 ? false : true);
+			m_shop_valueicon[0].gameObject.SetActive(LA.kind < 12);
+			m_shop_valueicon[1].gameObject.SetActive(LA.kind < 12);
+			m_shop_value[0].gameObject.SetActive(LA.kind < 12);
+			m_shop_value[1].gameObject.SetActive(LA.kind < 12);
 
-			m_shopitemcontents.gameObject.SetActive(LA.kind < 12 ? false : true);
+			m_shopitemcontents.gameObject.SetActive(LA.kind >= 12);
 		}
 
 		if(isBuy) {
