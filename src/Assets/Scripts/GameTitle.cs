@@ -65,8 +65,7 @@ public class GameTitle : GameBasic
 #region PopUp
 	public override void ResponseMessagebox(bool isYes)
 	{
-		int attribut = UIPanelMessagebox._attribut;
-		if(attribut == 201 && isYes)
+		if(UIPanelMessagebox._attribut == 201 && isYes)
 		{
 			Application.Quit();
 		}
