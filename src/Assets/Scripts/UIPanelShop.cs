@@ -460,7 +460,7 @@ public class UIPanelShop : MonoBehaviour
 				icon.alpha = 0;
 			}
 		}
-		for(int i = 0; i < 16; i++) {
+		for(int i = 0; i < (int)ItemSlot.Type.Size; i++) {
 			UISprite icon = m_butslot_shop_inven[i].GetComponentInChildren<UISprite>();
 
 			if(define._inven[i].idx > 0) {
