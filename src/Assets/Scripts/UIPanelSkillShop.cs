@@ -45,9 +45,9 @@ public class UIPanelSkillShop : MonoBehaviour
 		m_sourceslot = 0;
 		m_selectplayer = 0;
 
-		aArmy LA = ArmyData.arrays[define._players[0]];
+		aArmy army = ArmyData.arrays[define._players[0]];
 		set_shoptext();
-		set_skillshop_contents(LA.skill[0], define.get_skillLv(define._players[0] * 11), 0);
+		set_skillshop_contents(army.skill[0], define.get_skillLv(define._players[0] * 11), 0);
 		show_skill_invendisplay();
 	}
 
@@ -78,10 +78,10 @@ public class UIPanelSkillShop : MonoBehaviour
 			}
 		}
 
-		aArmy LA = ArmyData.arrays[define._players[m_selectplayer]];
+		aArmy army = ArmyData.arrays[define._players[m_selectplayer]];
 
 		for(int i = 0; i < 11; i++) {
-			aSkill skill = SkillData.arrays[LA.skill[i] - 1];
+			aSkill skill = SkillData.arrays[army.skill[i] - 1];
 			define.Instance.set_image_NGUIImageButton(m_butslot_skill[i], skill.image, skill.image);
 
 			int lv = define.get_skillLv(define._players[m_selectplayer] * 11 + i);
@@ -124,12 +124,12 @@ public class UIPanelSkillShop : MonoBehaviour
 		if(skill < 1)
 			return;
 
-		aSkill LA = SkillData.arrays[skill - 1];
+		aSkill skilldata = SkillData.arrays[skill - 1];
 
 		m_skill_itemname[0].Text = m_skill_itemname[1].Text = define.Instance.get_string(351 + skill - 1);
 		m_skill_itemcontents.Text = define.Instance.get_string(471 + skill - 1);
 
-		m_skill_selecticon[0].spriteName = LA.image;
+		m_skill_selecticon[0].spriteName = skilldata.image;
 		if(skillLv > 0) {
 			m_skill_selecticon[1].gameObject.SetActive(false);
 		}
@@ -142,7 +142,7 @@ public class UIPanelSkillShop : MonoBehaviour
 
 		int maxlv = skillslot < 7 ? 3 : 1;
 		define.Instance.set_NGUIImageButton_Enable(m_skill_upgrade, (skillLv < maxlv && isUpgrade));
-		m_skill_gold[2].text = "" + (skillLv >= maxlv || isUpgrade == false ? 0 : LA.get_catnip(skillLv));
+		m_skill_gold[2].text = "" + (skillLv >= maxlv || isUpgrade == false ? 0 : skilldata.get_catnip(skillLv));
 
 		Vector3 pos = m_skill_players[m_selectplayer].transform.localPosition;
 		pos.z = -9;
@@ -162,9 +162,9 @@ public class UIPanelSkillShop : MonoBehaviour
 				m_selectplayer = i;
 				m_sourceslot = 0;
 
-				aArmy LA = ArmyData.arrays[define._players[i]];
+				aArmy army = ArmyData.arrays[define._players[i]];
 				set_shoptext();
-				set_skillshop_contents(LA.skill[0], define.get_skillLv(define._players[m_selectplayer] * 11), 0);
+				set_skillshop_contents(army.skill[0], define.get_skillLv(define._players[m_selectplayer] * 11), 0);
 				show_skill_invendisplay();
 				break;
 			}
@@ -177,10 +177,10 @@ public class UIPanelSkillShop : MonoBehaviour
 
 		for(int i = 0; i < m_butslot_skill.Length; i++) {
 			if(go == m_butslot_skill[i].gameObject) {
-				aArmy LA = ArmyData.arrays[define._players[m_selectplayer]];
+				aArmy army = ArmyData.arrays[define._players[m_selectplayer]];
 
 				m_sourceslot = i;
-				set_skillshop_contents(LA.skill[i], define.get_skillLv(define._players[m_selectplayer] * 11 + i), i);
+				set_skillshop_contents(army.skill[i], define.get_skillLv(define._players[m_selectplayer] * 11 + i), i);
 				break;
 			}
 		}
@@ -192,19 +192,19 @@ public class UIPanelSkillShop : MonoBehaviour
 		int lv = define.get_skillLv(define._players[m_selectplayer] * 11 + m_sourceslot);
 
 		if(lv < maxlv) {
-			aArmy LAguide = ArmyData.arrays[define._players[m_selectplayer]];
-			aSkill LA = SkillData.arrays[LAguide.skill[m_sourceslot] - 1];
+			aArmy army = ArmyData.arrays[define._players[m_selectplayer]];
+			aSkill skill = SkillData.arrays[army.skill[m_sourceslot] - 1];
 
 			bool isUpgrade = check_skillupgrade_enable(m_sourceslot);
 
-			if(LA.get_catnip(lv) <= define._catnip && isUpgrade) {
-				define._catnip -= LA.get_catnip(lv);
+			if(skill.get_catnip(lv) <= define._catnip && isUpgrade) {
+				define._catnip -= skill.get_catnip(lv);
 
 				int skillLv = define.get_skillLv(define._players[m_selectplayer] * 11 + m_sourceslot);
 				define.set_skillLv(define._players[m_selectplayer] * 11 + m_sourceslot, skillLv + 1);
 
 				set_shoptext();
-				set_skillshop_contents(LAguide.skill[m_sourceslot], define.get_skillLv(define._players[m_selectplayer] * 11 + m_sourceslot), m_sourceslot);
+				set_skillshop_contents(army.skill[m_sourceslot], define.get_skillLv(define._players[m_selectplayer] * 11 + m_sourceslot), m_sourceslot);
 				show_skill_invendisplay();
 
 				define.Instance.save_information();
