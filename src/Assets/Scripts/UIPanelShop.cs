@@ -353,29 +353,29 @@ public class UIPanelShop : MonoBehaviour
 			m_shopitemname[1].FontSize = fsize;
 		}
 
-		aItem LA = ItemData.arrays[item.idx - 1];
+		aItem itemdata = ItemData.arrays[item.idx - 1];
 
-		m_shopitemname[0].Text = m_shopitemname[1].Text = define.Instance.get_string(1 + LA.idx - 1);
-		m_shopitemname[0].color = m_shopitemname[1].color = (item.opvalue[0] > 0 && LA.kind < 12) ? Color.blue : Color.black;
-		m_shopitemcontents.Text = define.Instance.get_string(161 + LA.idx - 1);
+		m_shopitemname[0].Text = m_shopitemname[1].Text = define.Instance.get_string(1 + itemdata.idx - 1);
+		m_shopitemname[0].color = m_shopitemname[1].color = (item.opvalue[0] > 0 && itemdata.kind < 12) ? Color.blue : Color.black;
+		m_shopitemcontents.Text = define.Instance.get_string(161 + itemdata.idx - 1);
 	
 		Vector3 p_new = pos;
 		p_new.z = -10;
 		m_shop_select.transform.localPosition = p_new;
-		m_shop_selecticon.atlas = m_lobby.m_equipicon[(LA.kind <= 6 || LA.kind == 13) ? 0 : 1].atlas;
-		m_shop_selecticon.spriteName = LA.image;
+		m_shop_selecticon.atlas = m_lobby.m_equipicon[(itemdata.kind <= 6 || itemdata.kind == 13) ? 0 : 1].atlas;
+		m_shop_selecticon.spriteName = itemdata.image;
 
-		if(item.opvalue[0] > 0 && LA.kind < 12) {
+		if(item.opvalue[0] > 0 && itemdata.kind < 12) {
 			m_shop_explainboard[0].SetActive(false);
 			m_shop_explainboard[1].SetActive(true);
 
-			m_shop_valueicon_magic[1].spriteName = LA.def > 0 ? "shop_item_def" : "shop_item_att";
-			m_shop_value_magic[0].Text = "" + LA.chp;
-			m_shop_value_magic[1].Text = "" + (LA.def > 0 ? LA.def : LA.atk);
-			m_shop_valueicon_magic[0].gameObject.SetActive(LA.kind < 12);
-			m_shop_valueicon_magic[1].gameObject.SetActive(LA.kind < 12);
-			m_shop_value_magic[0].gameObject.SetActive(LA.kind < 12);
-			m_shop_value_magic[1].gameObject.SetActive(LA.kind < 12);
+			m_shop_valueicon_magic[1].spriteName = itemdata.def > 0 ? "shop_item_def" : "shop_item_att";
+			m_shop_value_magic[0].Text = "" + itemdata.chp;
+			m_shop_value_magic[1].Text = "" + (itemdata.def > 0 ? itemdata.def : itemdata.atk);
+			m_shop_valueicon_magic[0].gameObject.SetActive(itemdata.kind < 12);
+			m_shop_valueicon_magic[1].gameObject.SetActive(itemdata.kind < 12);
+			m_shop_value_magic[0].gameObject.SetActive(itemdata.kind < 12);
+			m_shop_value_magic[1].gameObject.SetActive(itemdata.kind < 12);
 
 			for(int i = 0; i < 3; i++) {
 				if(item.opvalue[i] > 0) {
@@ -391,32 +391,32 @@ public class UIPanelShop : MonoBehaviour
 			m_shop_explainboard[0].SetActive(true);
 			m_shop_explainboard[1].SetActive(false);
 
-			m_shop_valueicon[1].spriteName = LA.def > 0 ? "shop_item_def" : "shop_item_att";
-			m_shop_value[0].Text = "" + LA.chp;
-			m_shop_value[1].Text = "" + (LA.def > 0 ? LA.def : LA.atk);
-			m_shop_valueicon[0].gameObject.SetActive(LA.kind < 12);
-			m_shop_valueicon[1].gameObject.SetActive(LA.kind < 12);
-			m_shop_value[0].gameObject.SetActive(LA.kind < 12);
-			m_shop_value[1].gameObject.SetActive(LA.kind < 12);
+			m_shop_valueicon[1].spriteName = itemdata.def > 0 ? "shop_item_def" : "shop_item_att";
+			m_shop_value[0].Text = "" + itemdata.chp;
+			m_shop_value[1].Text = "" + (itemdata.def > 0 ? itemdata.def : itemdata.atk);
+			m_shop_valueicon[0].gameObject.SetActive(itemdata.kind < 12);
+			m_shop_valueicon[1].gameObject.SetActive(itemdata.kind < 12);
+			m_shop_value[0].gameObject.SetActive(itemdata.kind < 12);
+			m_shop_value[1].gameObject.SetActive(itemdata.kind < 12);
 
-			m_shopitemcontents.gameObject.SetActive(LA.kind >= 12);
+			m_shopitemcontents.gameObject.SetActive(itemdata.kind >= 12);
 		}
 
 		if(isBuy) {
-			m_shop_gold[2].text = "" + LA.get_buyprice(item);
+			m_shop_gold[2].text = "" + itemdata.get_buyprice(item);
 			m_BtnBuy.gameObject.SetActive(true);
 			m_BtnSell.gameObject.SetActive(false);
 		}
 		else {
-			m_shop_gold[3].text = "" + LA.get_sellprice(item);
+			m_shop_gold[3].text = "" + itemdata.get_sellprice(item);
 			m_BtnBuy.gameObject.SetActive(false);
 			m_BtnSell.gameObject.SetActive(true);
 		}
 
-		m_lobby.m_equipLv.gameObject.SetActive(item.Lv > 1 && LA.kind < 12);
+		m_lobby.m_equipLv.gameObject.SetActive(item.Lv > 1 && itemdata.kind < 12);
 		m_lobby.m_equipLv.text = "+ " + (item.Lv - 1);
 
-		int power = (LA.def > 0 ? LA.def : LA.atk);
+		int power = (itemdata.def > 0 ? itemdata.def : itemdata.atk);
 
 		for(int i = 0; i < define._players.Count; i++) {
 			int idx = define._players[i];
@@ -425,17 +425,17 @@ public class UIPanelShop : MonoBehaviour
 			m_shop_players_disable[i].gameObject.SetActive(equipable == false);
 
 			int inven_power = 0;
-			if(define._playeritem[idx * 4 + LA.cls].idx > 0) {
-				ItemSlot inven_slot = define._playeritem[idx * 4 + LA.cls];
+			if(define._playeritem[idx * 4 + itemdata.cls].idx > 0) {
+				ItemSlot inven_slot = define._playeritem[idx * 4 + itemdata.cls];
 				aItem inven_item = ItemData.arrays[inven_slot.idx - 1];
 				inven_power = inven_item.def > 0 ? inven_item.get_def(inven_slot.Lv) : inven_item.get_atk(inven_slot.Lv);
 			}
 
-			if(equipable && power > inven_power && LA.kind < 12) {
+			if(equipable && power > inven_power && itemdata.kind < 12) {
 				m_shop_itemstate[i].gameObject.SetActive(true);
 				m_shop_itemstate[i].spriteName = "shop_item_stat00";
 			}
-			else if(equipable && power < inven_power && LA.kind < 12) {
+			else if(equipable && power < inven_power && itemdata.kind < 12) {
 				m_shop_itemstate[i].gameObject.SetActive(true);
 				m_shop_itemstate[i].spriteName = "shop_item_stat01";
 			}
@@ -451,9 +451,9 @@ public class UIPanelShop : MonoBehaviour
 			UISprite icon = m_butslot_shop_shop[i].GetComponentInChildren<UISprite>();
 
 			if(m_shopslot[i].idx > 0) {
-				aItem LA = ItemData.arrays[m_shopslot[i].idx - 1];
-				int index = (LA.kind <= 6 || LA.kind == 13) ? 0 : 1;
-				define.Instance.set_image_NGUIImageButtonWithSprite(m_butslot_shop_shop[i], m_lobby.m_equipicon[index], LA.image, LA.image);
+				aItem itemdata = ItemData.arrays[m_shopslot[i].idx - 1];
+				int index = (itemdata.kind <= 6 || itemdata.kind == 13) ? 0 : 1;
+				define.Instance.set_image_NGUIImageButtonWithSprite(m_butslot_shop_shop[i], m_lobby.m_equipicon[index], itemdata.image, itemdata.image);
 				icon.alpha = 1;
 			}
 			else {
@@ -464,9 +464,9 @@ public class UIPanelShop : MonoBehaviour
 			UISprite icon = m_butslot_shop_inven[i].GetComponentInChildren<UISprite>();
 
 			if(define._inven[i].idx > 0) {
-				aItem LA = ItemData.arrays[define._inven[i].idx - 1];
-				int index = (LA.kind <= 6 || LA.kind == 13) ? 0 : 1;
-				define.Instance.set_image_NGUIImageButtonWithSprite(m_butslot_shop_inven[i], m_lobby.m_equipicon[index], LA.image, LA.image);
+				aItem itemdata = ItemData.arrays[define._inven[i].idx - 1];
+				int index = (itemdata.kind <= 6 || itemdata.kind == 13) ? 0 : 1;
+				define.Instance.set_image_NGUIImageButtonWithSprite(m_butslot_shop_inven[i], m_lobby.m_equipicon[index], itemdata.image, itemdata.image);
 				icon.alpha = 1;
 			}
 			else {
@@ -494,14 +494,14 @@ public class UIPanelShop : MonoBehaviour
 		if(idx == 0)
 			return false;
 
-		aItem LA = ItemData.arrays[idx - 1];
+		aItem itemdata = ItemData.arrays[idx - 1];
 		if(isBuy) {
-			if(define._coin >= LA.get_buyprice(slot)) {
+			if(define._coin >= itemdata.get_buyprice(slot)) {
 				bool isInven = false;
 				for(int i = 0; i < 16; i++) {
 					if(define._inven[i].idx == 0) {
 						isInven = true;
-						define._coin -= LA.get_buyprice(slot);
+						define._coin -= itemdata.get_buyprice(slot);
 						
 						set_shoptext();
 
@@ -520,7 +520,7 @@ public class UIPanelShop : MonoBehaviour
 			}
 		}
 		else {
-			define._coin += LA.get_sellprice(slot);
+			define._coin += itemdata.get_sellprice(slot);
 
 			set_shoptext();
 
@@ -565,12 +565,12 @@ public class UIPanelShop : MonoBehaviour
 		if(m_shopslot[index].idx == 0)
 			return;
 
-		aItem LA = ItemData.arrays[m_shopslot[index].idx - 1];
+		aItem itemdata = ItemData.arrays[m_shopslot[index].idx - 1];
 
 		m_itemdrag.copy(m_shopslot[index]);
 
-		m_lobby.m_dragitem.atlas = m_lobby.m_equipicon[(LA.kind <= 6 || LA.kind == 13) ? 0 : 1].atlas;
-		m_lobby.m_dragitem.spriteName = LA.image;
+		m_lobby.m_dragitem.atlas = m_lobby.m_equipicon[(itemdata.kind <= 6 || itemdata.kind == 13) ? 0 : 1].atlas;
+		m_lobby.m_dragitem.spriteName = itemdata.image;
 		m_lobby.m_dragitem.gameObject.SetActive(true);
 		m_lobby.m_dragitem.transform.localPosition = m_butslot_shop_shop[index].transform.localPosition;
 	}
@@ -580,13 +580,13 @@ public class UIPanelShop : MonoBehaviour
 		if(define._inven[index].idx == 0)
 			return;
 
-		aItem LA = ItemData.arrays[define._inven[index].idx - 1];
+		aItem itemdata = ItemData.arrays[define._inven[index].idx - 1];
 
 		m_itemdrag.copy(define._inven[index]);
 		m_itemdrag.idx += 1000;
 
-		m_lobby.m_dragitem.atlas = m_lobby.m_equipicon[(LA.kind <= 6 || LA.kind == 13) ? 0 : 1].atlas;
-		m_lobby.m_dragitem.spriteName = LA.image;
+		m_lobby.m_dragitem.atlas = m_lobby.m_equipicon[(itemdata.kind <= 6 || itemdata.kind == 13) ? 0 : 1].atlas;
+		m_lobby.m_dragitem.spriteName = itemdata.image;
 		m_lobby.m_dragitem.gameObject.SetActive(true);
 		m_lobby.m_dragitem.transform.localPosition = m_butslot_shop_inven[index].transform.localPosition;
 
