@@ -65,8 +65,7 @@ public class GameTitle : GameBasic
 #region PopUp
 	public override void ResponseMessagebox(bool isYes)
 	{
-		int attribut = UIPanelMessagebox._attribut;
-		if(attribut == 201 && isYes)
+		if(UIPanelMessagebox._attribut == 201 && isYes)
 		{
 			Application.Quit();
 		}
@@ -90,7 +89,7 @@ public class GameTitle : GameBasic
 			
 			for(int i=0; i<3; i++)
 			{
-				m_signclr[i].gameObject.SetActive(i == m_count_signclr ? true : false);
+				m_signclr[i].gameObject.SetActive(i == m_count_signclr);
 			}
 		}
 		
