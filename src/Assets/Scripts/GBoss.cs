@@ -916,15 +916,15 @@ public class GBoss : GClient
 		set_anim(State.Idle, "idle");
 	}
 
-	public override void PlaySound(string iTag)
+	public override void PlaySound(string strTag)
 	{
-		int sno = define.Instance.GetIndexFromString(iTag, "PlaySound_");
+		int sno = define.Instance.GetIndexFromString(strTag, "PlaySound_");
 		m_runs.play_wave(sno);
 	}
 	
-	public void CamShake(string iTag)
+	public void CamShake(string strTag)
 	{
-		int camType = define.Instance.GetIndexFromString(iTag, "CamShake");
+		int camType = define.Instance.GetIndexFromString(strTag, "CamShake");
 		m_runs.set_camera_shake(camType);
 	}
 }

@@ -1143,9 +1143,9 @@ public class GMob : GClient
 		set_anim(State.Idle, "idle");
 	}
 
-	public override void PlaySound(string iTag) 
+	public override void PlaySound(string strTag) 
 	{
-		int number = define.Instance.GetIndexFromString(iTag, "PlaySound_");
+		int number = define.Instance.GetIndexFromString(strTag, "PlaySound_");
 
 		m_runs.play_wave(number);
 	}

@@ -1657,13 +1657,13 @@ public class GPlayer : GClient {
         set_anim (State.Idle, "idle");
 	}
 
-    public override void PlaySound(string iTag){
-        int idx = define.Instance.GetIndexFromString(iTag, "PlaySound_");
+    public override void PlaySound(string strTag){
+        int idx = define.Instance.GetIndexFromString(strTag, "PlaySound_");
         m_runs.play_wave(idx);
     }
 
-    void CreateAnim(string iTag) {
-        string name = iTag.Substring(11);
+    void CreateAnim(string strTag) {
+        string name = strTag.Substring(11);
 
         if (name != null) {
             GameObject obj = GameRuns.find_charobj("prefabs/" + name);
@@ -1673,8 +1673,8 @@ public class GPlayer : GClient {
         }
     }
 
-    void CamShake(string iTag){
-        int idx = define.Instance.GetIndexFromString(iTag, "CamShake");
+    void CamShake(string strTag){
+        int idx = define.Instance.GetIndexFromString(strTag, "CamShake");
         m_runs.set_camera_shake(idx);
     }
 

@@ -1,4 +1,4 @@
-// GameRuns 에서 쓰는 번호들 (GameTutorial 은 같은 값을 숫자로 쓴다)
+// GameRuns 와 GameTutorial 에서 쓰는 번호들
 
 // GameRuns.m_snd 의 인덱스
 public enum Sound
